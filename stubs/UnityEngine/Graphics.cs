@@ -1,0 +1,310 @@
+// Stands in for Unity's rendering, physics and audio types: Camera, Canvas, CanvasGroup, Renderer,
+// SpriteRenderer, Sprite, Material, Shader, Texture2D (+ ImageConversion.EncodeToPNG), Rigidbody, 2D colliders,
+// AudioSource and AudioClip. Nothing renders, simulates or plays; values are held as set.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		public bool orthographic { get; set; } = true;
+		public float orthographicSize { get; set; } = 5f;
+		public float fieldOfView { get; set; } = 60f;
+		public Color backgroundColor { get; set; } = Color.black;
+		public int pixelWidth { get { return Screen.width; } }
+		public int pixelHeight { get { return Screen.height; } }
+		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
+
+		/// <summary>The first active camera; a placeholder orthographic camera when there is none.</summary>
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera c in FindObjectsOfType<Camera>())
+					if (c.enabled) return c;
+				return new GameObject("Main Camera").AddComponent<Camera>();
+			}
+		}
+	}
+
+	public class Canvas : Behaviour
+	{
+		public float scaleFactor { get; set; } = 1f;
+		public int sortingOrder { get; set; }
+	}
+
+	public class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+	}
+
+	public class Renderer : Component
+	{
+		Material m_material;
+		public bool enabled { get; set; } = true;
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public Material material { get { return m_material ?? (m_material = new Material(Shader.Find("Standard"))); } set { m_material = value; } }
+		public Material sharedMaterial { get { return material; } set { m_material = value; } }
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+		public Vector2 size { get; set; } = Vector2.one;
+	}
+
+	public class Sprite : Object
+	{
+		public Rect rect { get; private set; }
+		public float pixelsPerUnit { get; private set; }
+		public Texture2D texture { get; private set; }
+		public Vector2 pivot { get; private set; }
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+		{
+			return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+		}
+	}
+
+	public class Shader : Object
+	{
+		static readonly Dictionary<string, int> s_ids = new Dictionary<string, int>();
+
+		/// <summary>Always a blank shader of that name.</summary>
+		public static Shader Find(string name) { return new Shader { name = name }; }
+
+		/// <summary>A stable id per property name for the life of the process.</summary>
+		public static int PropertyToID(string name)
+		{
+			lock (s_ids)
+			{
+				if (!s_ids.TryGetValue(name, out int id)) s_ids[name] = id = s_ids.Count + 1;
+				return id;
+			}
+		}
+	}
+
+	public class Material : Object
+	{
+		Dictionary<int, float> m_floats = new Dictionary<int, float>();
+		Dictionary<int, Texture> m_textures = new Dictionary<int, Texture>();
+
+		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+		public Material(Material source) : this(source.shader) { m_floats = new Dictionary<int, float>(source.m_floats); m_textures = new Dictionary<int, Texture>(source.m_textures); }
+
+		internal override void ResetClone()
+		{
+			base.ResetClone();
+			m_floats = new Dictionary<int, float>(m_floats);
+			m_textures = new Dictionary<int, Texture>(m_textures);
+		}
+
+		public Shader shader { get; set; }
+		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
+		public void SetFloat(int nameID, float value) { m_floats[nameID] = value; }
+		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
+		public float GetFloat(int nameID) { return m_floats.TryGetValue(nameID, out float v) ? v : 0f; }
+		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
+		public void SetTexture(int nameID, Texture value) { m_textures[nameID] = value; }
+		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
+		public Texture GetTexture(int nameID) { return m_textures.TryGetValue(nameID, out Texture t) ? t : null; }
+	}
+
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+	public class Texture : Object
+	{
+		public virtual int width { get; set; }
+		public virtual int height { get; set; }
+	}
+
+	public class Texture2D : Texture
+	{
+		internal Color[] m_pixels;
+		public TextureFormat format { get; private set; }
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) {}
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+		{
+			this.width = width;
+			this.height = height;
+			format = textureFormat;
+		}
+
+		internal Color[] Pixels { get { return m_pixels ?? (m_pixels = new Color[width * height]); } }
+
+		public Color GetPixel(int x, int y) { return Pixels[y * width + x]; }
+		public void SetPixel(int x, int y, Color color) { Pixels[y * width + x] = color; }
+
+		/// <summary>Reads a blank (opaque black) screen into the texture at (destX, destY).</summary>
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++)
+					if (destX + x < width && destY + y < height)
+						Pixels[(destY + y) * width + destX + x] = Color.black;
+		}
+
+		public void Apply() {}
+	}
+
+	public static class ImageConversion
+	{
+		/// <summary>A PNG (8-bit RGB or RGBA, one zlib IDAT) of the texture's pixels.</summary>
+		public static byte[] EncodeToPNG(this Texture2D tex)
+		{
+			bool alpha = tex.format != TextureFormat.RGB24;
+			int bpp = alpha ? 4 : 3;
+			var raw = new MemoryStream();
+			for (int y = tex.height - 1; y >= 0; y--)
+			{
+				raw.WriteByte(0);
+				for (int x = 0; x < tex.width; x++)
+				{
+					Color c = tex.GetPixel(x, y);
+					raw.WriteByte(Byte(c.r)); raw.WriteByte(Byte(c.g)); raw.WriteByte(Byte(c.b));
+					if (alpha) raw.WriteByte(Byte(c.a));
+				}
+			}
+			var z = new MemoryStream();
+			using (var zs = new ZLibStream(z, CompressionLevel.Optimal, true)) raw.WriteTo(zs);
+
+			var png = new MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			var ihdr = new byte[13];
+			BigEndian(ihdr, 0, (uint)tex.width); BigEndian(ihdr, 4, (uint)tex.height);
+			ihdr[8] = 8; ihdr[9] = (byte)(bpp == 4 ? 6 : 2);
+			Chunk(png, "IHDR", ihdr);
+			Chunk(png, "IDAT", z.ToArray());
+			Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		static byte Byte(float f) { return (byte)Mathf.RoundToInt(Mathf.Clamp01(f) * 255f); }
+		static void BigEndian(byte[] b, int at, uint v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
+
+		static void Chunk(Stream s, string type, byte[] data)
+		{
+			var head = new byte[8];
+			BigEndian(head, 0, (uint)data.Length);
+			Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
+			s.Write(head);
+			s.Write(data);
+			var crcData = new byte[4 + data.Length];
+			Array.Copy(head, 4, crcData, 0, 4);
+			Array.Copy(data, 0, crcData, 4, data.Length);
+			var crc = new byte[4];
+			BigEndian(crc, 0, Crc32.Compute(crcData));
+			s.Write(crc);
+		}
+	}
+
+	internal static class Crc32
+	{
+		static readonly uint[] k_table = Table();
+
+		static uint[] Table()
+		{
+			var t = new uint[256];
+			for (uint n = 0; n < 256; n++)
+			{
+				uint c = n;
+				for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+				t[n] = c;
+			}
+			return t;
+		}
+
+		internal static uint Compute(byte[] data)
+		{
+			uint c = 0xFFFFFFFFu;
+			foreach (byte b in data) c = k_table[(c ^ b) & 0xFF] ^ (c >> 8);
+			return c ^ 0xFFFFFFFFu;
+		}
+	}
+
+	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+	public class Rigidbody : Component
+	{
+		Vector3 m_angularVelocity;
+		public Vector3 velocity { get; set; }
+		public float mass { get; set; } = 1f;
+		public float maxAngularVelocity { get; set; } = 7f;
+		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = Vector3.ClampMagnitude(value, maxAngularVelocity); } }
+
+		/// <summary>Torque in local axes; Force/Acceleration scale by Time.deltaTime, Impulse/VelocityChange apply at once (unit inertia).</summary>
+		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+		{
+			Vector3 w = transform.TransformDirection(torque);
+			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) w = w * Time.deltaTime;
+			if (mode == ForceMode.Force || mode == ForceMode.Impulse) w = w / mass;
+			angularVelocity = m_angularVelocity + w;
+		}
+	}
+
+	public class Collider2D : Behaviour
+	{
+		public Vector2 offset { get; set; }
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size { get; set; } = Vector2.one;
+	}
+
+	public class AudioClip : Object
+	{
+		public int samples { get; private set; }
+		public int channels { get; private set; }
+		public int frequency { get; private set; }
+		public float length { get { return frequency == 0 ? 0f : (float)samples / frequency; } }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+		}
+
+		/// <summary>Silence: fills the buffer with zeros.</summary>
+		public bool GetData(float[] data, int offsetSamples)
+		{
+			Array.Clear(data, 0, data.Length);
+			return true;
+		}
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip { get; set; }
+		public int timeSamples { get; set; }
+		public float volume { get; set; } = 1f;
+		public float pitch { get; set; } = 1f;
+		public bool loop { get; set; }
+		public bool mute { get; set; }
+		public bool isPlaying { get; private set; }
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; timeSamples = 0; }
+		public void Pause() { isPlaying = false; }
+		public void UnPause() { isPlaying = clip != null; }
+		public void PlayOneShot(AudioClip clip) {}
+		public void PlayOneShot(AudioClip clip, float volumeScale) {}
+	}
+}
+
+namespace UnityEngine.Rendering
+{
+	public class SortingGroup : Behaviour
+	{
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+	}
+}
