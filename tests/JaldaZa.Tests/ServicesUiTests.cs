@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using CoreFramework;
+using UnityEngine;
+using Xunit;
+
+namespace JaldaZa.Tests
+{
+	public class ServicesUiTests
+	{
+		[Fact]
+		public void UnloadingAnAdditiveSceneActivatesTheSceneBeneath()
+		{
+			EngineLoop.Reset();
+			EngineLoop.RegisterScene("MainMenu");
+			EngineLoop.RegisterScene("Shop");
+			var scenes = new SceneService();
+			scenes.OnCompleteInitialisation();
+			var active = new List<string>();
+			scenes.OnSceneActive += active.Add;
+
+			scenes.SwitchToScene("MainMenu");
+			EngineLoop.Step(0.1f);
+			scenes.LoadSceneAdditively("Shop");
+			EngineLoop.Step(0.1f);
+			Assert.Equal("Shop", scenes.GetActiveScene());
+			scenes.UnloadScene(null);
+			EngineLoop.Step(0.1f);
+
+			Assert.Equal(new[] { "MainMenu", "Shop", "MainMenu" }, active);
+			Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void TheBackButtonReachesTheNewestListenerOnly()
+		{
+			EngineLoop.Reset();
+			var input = new InputService();
+			string pressed = string.Empty;
+			Action first = () => pressed += "first ";
+			Action second = () => pressed += "second ";
+			input.AddBackButtonListener(first);
+			input.AddBackButtonListener(second);
+
+			Input.SetKey(KeyCode.Escape, true);
+			EngineLoop.Step(0.1f);
+			input.ServiceUpdate();
+			input.RemoveBackButtonListener(second);
+			input.OnBackButtonPressed();
+
+			Assert.Equal("second first ", pressed);
+		}
+	}
+}
