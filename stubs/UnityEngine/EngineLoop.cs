@@ -371,7 +371,8 @@ namespace UnityEngine
 			if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
 			{
 				if (!CanBlank(ft) && ft != typeof(GameObject)) return null;
-				if (!typeof(Transform).IsAssignableFrom(ft) && ft != typeof(GameObject))
+				// A game type already on this object or above is reused, which ends reference cycles.
+				if (ft.Assembly != typeof(Object).Assembly)
 					for (Transform t = owner.transform; t != null; t = t.m_parent)
 						if (t.gameObject.Find(ft) is Component existing) return existing;
 				if (Depth(owner.transform) > 12) return null;
