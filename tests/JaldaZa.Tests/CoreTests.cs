@@ -74,10 +74,16 @@ namespace JaldaZa.Tests
 			animator.Play("Idle");
 			fsm.Update();
 			animator.Play("Attract");
+			var subState = animator.GetBehaviours<SubStateEventsBehaviour>()[0];
+			subState.OnEnterSubState += name => subStates.Add("enter");
+			subState.OnExitSubState += name => subStates.Add("exit");
+			animator.Play("Attack.Swing");
+			animator.Play("Idle");
 
-			Assert.Equal(new[] { Animator.StringToHash("Idle"), -Animator.StringToHash("Idle"), Animator.StringToHash("Attract") }, states);
-			Assert.Equal(new[] { "Idle", "update", "exit Idle" }, entered);
+			Assert.Equal(new[] { Animator.StringToHash("Idle"), -Animator.StringToHash("Idle"), Animator.StringToHash("Attract") }, states.GetRange(0, 3));
+			Assert.Equal(new[] { "Idle", "update", "exit Idle", "Idle" }, entered);
 			Assert.True(animator.IsTriggerSet("Next"));
+			Assert.Equal(new[] { "enter", "exit" }, subStates);
 
 			var probe = new GameObject("Probe").AddComponent<ReadyProbe>();
 			EngineLoop.Step(0.1f);
