@@ -46,7 +46,7 @@ namespace JaldaZa
         /// Looks up the row for moveToBeat and returns the move that row loses to, e.g. Rock loses
         /// to Paper, so Paper is returned.
         /// </summary>
-        public static MoveType GetWinningMove(MoveType moveToBeat)
+        public static MoveType GetWinningMove(this MoveType moveToBeat)
         {
             // Stays Undefined only if the row has no Lose entry; a move missing from the table
             // throws on the lookup below.
@@ -67,7 +67,7 @@ namespace JaldaZa
         /// Returns the move this one beats, e.g. Scissors beats Paper, so Paper is returned for
         /// Scissors.
         /// </summary>
-        public static MoveType GetLosingMove(MoveType winningMove)
+        public static MoveType GetLosingMove(this MoveType winningMove)
         {
             MoveType losingMove = MoveType.Undefined;
             Dictionary<MoveType ,ResultType> result = k_results[winningMove];
@@ -90,7 +90,7 @@ namespace JaldaZa
         {
             int bracket = GetDifficultyBracket(playerModel, opponentData);
             GameSettingsService gameSettings = GlobalDirector.Service<GameSettingsService>();
-            int prize = Mathf.FloorToInt(opponentData.m_basePrize * gameSettings.m_prizeAdjustments[bracket]);
+            int prize = Mathf.FloorToInt((float)(opponentData.m_basePrize * gameSettings.m_prizeAdjustments[bracket]));
             return prize;
         }
 

@@ -127,7 +127,7 @@ namespace JaldaZa
         /// <summary>
         /// Same joining rules as GetLocalisedCosts, applied to reward formats.
         /// </summary>
-        public static string GetLocalisedRewards(Dictionary<string, int> currencies)
+        public static string GetLocalisedRewards(this Dictionary<string, int> currencies)
         {
             string rewardDescription = string.Empty;
             foreach (var currency in currencies)
@@ -142,7 +142,7 @@ namespace JaldaZa
             return rewardDescription;
         }
 
-        public static string GetLocalisedCurrency(CurrencyItem currencyItem)
+        public static string GetLocalisedCurrency(this CurrencyItem currencyItem)
         {
             return GetLocalisedCurrency(currencyItem.m_currencyID, currencyItem.m_value);
         }
@@ -151,7 +151,7 @@ namespace JaldaZa
         /// Returns an empty string for any unrecognised ID. "trainingPoints" maps to the confidence
         /// icon.
         /// </summary>
-        public static string GetCurrencyIcon(string currencyID)
+        public static string GetCurrencyIcon(this string currencyID)
         {
             string amountFormatID = string.Empty;
             if (currencyID == "premium")
@@ -193,7 +193,7 @@ namespace JaldaZa
             return GetLocalisedAmount(amountFormatID, amount);
         }
 
-        public static string GetLocalisedCost(CurrencyItem currencyItem)
+        public static string GetLocalisedCost(this CurrencyItem currencyItem)
         {
             return GetLocalisedCost(currencyItem.m_currencyID, currencyItem.m_value);
         }

@@ -1,4 +1,5 @@
 using CoreFramework;
+using FrameworkOverlay;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,10 @@
+namespace CoreFramework
+{
+	public enum BackgroundType
+	{
+		Stretch,
+		Tiled,
+		Fill,
+		Fit
+	}
+}

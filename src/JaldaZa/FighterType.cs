@@ -1,0 +1,8 @@
+namespace JaldaZa
+{
+    public enum FighterType
+    {
+        Player,
+        Opponent
+    }
+}

@@ -1,0 +1,9 @@
+namespace JaldaZa
+{
+    public enum ResultType
+    {
+        Win,
+        Lose,
+        Draw
+    }
+}
