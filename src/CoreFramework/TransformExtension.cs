@@ -56,8 +56,9 @@ namespace CoreFramework
 		{
 			var corners = new Vector3[4];
 			transform.GetWorldCorners(corners);
-			var rect = new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y);
-			return screenRect.Overlaps(rect);
+			// Corner 0 is bottom-left and corner 2 top-right.
+			return corners[2].x > screenRect.xMin && corners[0].x < screenRect.xMax &&
+				corners[2].y > screenRect.yMin && corners[0].y < screenRect.yMax;
 		}
 	}
 }
