@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CoreFramework;
+using CoreFramework.Json;
 using JaldaZa;
 using Xunit;
 
@@ -96,5 +97,26 @@ public class CatalogueTests
         Assert.Equal(0, hair.m_confidence);
         Assert.Empty(hair.m_variants);
         Assert.Empty(hair.m_colours);
+    }
+
+    private sealed class NamesDirector : GlobalDirector
+    {
+        protected override void OnStartAddServicesState()
+        {
+            m_serviceSupplier.RegisterService<NameService>();
+        }
+    }
+
+    [Fact]
+    public void RandomNameIsForenameThenLastName()
+    {
+        UnityEngine.EngineLoop.Reset();
+        new UnityEngine.GameObject("Director").AddComponent<NamesDirector>();
+
+        var names = JsonWrapper.ParseJsonFromTextAsset(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Names/RandomNames")).AsDictionary();
+        string[] parts = GlobalDirector.Service<NameService>().GetRandomName().Split(' ');
+        Assert.Equal(2, parts.Length);
+        Assert.Contains(parts[0], names["Forenames"].AsList<string>());
+        Assert.Contains(parts[1], names["LastNames"].AsList<string>());
     }
 }
