@@ -17,6 +17,7 @@ namespace CoreFramework
 		private static List<Action> s_readyCallbacks = new List<Action>();
 
 		protected ServiceSupplier m_serviceSupplier = new ServiceSupplier();
+		protected MetadataService m_metadataService = null;
 
 		private bool m_ready = false;
 
