@@ -2,48 +2,48 @@
 // DOTween, a null tween is ignored, and a tween inside a sequence is controlled by its sequence.
 namespace DG.Tweening
 {
-    public static class TweenExtensions
-    {
-        public static T Play<T>(this T t) where T : Tween
-        {
-            if (t != null && t.m_sequenceParent == null && !t.m_isKilled && !t.m_isComplete)
-            {
-                t.m_isPlaying = true;
-            }
-            return t;
-        }
+	public static class TweenExtensions
+	{
+		public static T Play<T>(this T t) where T : Tween
+		{
+			if (t != null && t.m_sequenceParent == null && !t.m_isKilled && !t.m_isComplete)
+			{
+				t.m_isPlaying = true;
+			}
+			return t;
+		}
 
-        /// <summary>True completes the tween first (end values and OnComplete), unless it loops forever.</summary>
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (t == null || t.m_sequenceParent != null)
-            {
-                return;
-            }
-            if (complete)
-            {
-                t.DoComplete();
-            }
-            t.m_isKilled = true;
-            t.m_isPlaying = false;
-        }
+		/// <summary>True completes the tween first (end values and OnComplete), unless it loops forever.</summary>
+		public static void Kill(this Tween t, bool complete = false)
+		{
+			if (t == null || t.m_sequenceParent != null)
+			{
+				return;
+			}
+			if (complete)
+			{
+				t.DoComplete();
+			}
+			t.m_isKilled = true;
+			t.m_isPlaying = false;
+		}
 
-        public static void Complete(this Tween t)
-        {
-            if (t != null)
-            {
-                t.DoComplete();
-            }
-        }
+		public static void Complete(this Tween t)
+		{
+			if (t != null)
+			{
+				t.DoComplete();
+			}
+		}
 
-        public static bool IsActive(this Tween t)
-        {
-            return t != null && t.IsActiveInternal;
-        }
+		public static bool IsActive(this Tween t)
+		{
+			return t != null && t.IsActiveInternal;
+		}
 
-        public static bool IsPlaying(this Tween t)
-        {
-            return t != null && t.IsActiveInternal && t.m_isPlaying;
-        }
-    }
+		public static bool IsPlaying(this Tween t)
+		{
+			return t != null && t.IsActiveInternal && t.m_isPlaying;
+		}
+	}
 }
