@@ -75,7 +75,17 @@ namespace DG.Tweening
 			{
 				if (tween.m_sequenceParent == null && !tween.m_isKilled)
 				{
-					tween.Update(tween.m_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+					// Like DOTween's safe mode, an error in a setter or callback is logged and only
+					// that tween stops.
+					try
+					{
+						tween.Update(tween.m_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+					}
+					catch (System.Exception e)
+					{
+						Debug.LogException(e);
+						tween.m_isKilled = true;
+					}
 				}
 			}
 			s_tweens.RemoveAll(t => t.m_isKilled || t.m_sequenceParent != null);

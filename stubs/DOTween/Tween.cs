@@ -100,6 +100,11 @@ namespace DG.Tweening
 
 			bool inverse = m_loopType == LoopType.Yoyo && (position < m_duration ? m_completedLoops % 2 == 1 : m_completedLoops % 2 == 0);
 			Apply(position, inverse, withCallbacks);
+			// A callback inside a sequence may have killed it.
+			if (m_isKilled)
+			{
+				return;
+			}
 			if (m_onUpdate != null)
 			{
 				m_onUpdate();
