@@ -50,5 +50,36 @@ namespace JaldaZa.Tests
 
 			Assert.Equal("second first ", pressed);
 		}
+
+		[Fact]
+		public void QueuedPopupsShowOneAtATime()
+		{
+			EngineLoop.Reset();
+			var popups = new PopupService();
+			popups.OnCompleteInitialisation();
+			var question = (PopupYesNoView)popups.QueuePopup(PopupIdentifiers.k_popupGameQuestion);
+			var skipTime = (PopupMultiChoiceView)popups.QueuePopup(PopupIdentifiers.k_popupSkipTime);
+			bool? decided = null;
+			question.OnPopupDecided += confirmed => decided = confirmed;
+			Assert.Same(question, popups.CurrentPopup);
+			Assert.False(skipTime.gameObject.activeSelf);
+
+			question.OnCancelPressed();
+
+			Assert.False(decided);
+			Assert.Same(skipTime, popups.CurrentPopup);
+			Assert.True(skipTime.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AKeyWithNoTextComesBackAsTheKey()
+		{
+			EngineLoop.Reset();
+			var localisation = new LocalisationService();
+			localisation.OnCompleteInitialisation();
+
+			Assert.Equal("Connecting...", localisation.GetFrameworkText("PopupConnecting"));
+			Assert.Equal("NoSuchKey", localisation.GetGameText("NoSuchKey"));
+		}
 	}
 }
