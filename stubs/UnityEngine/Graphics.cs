@@ -274,10 +274,28 @@ namespace UnityEngine
 			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
 		}
 
-		/// <summary>Silence: fills the buffer with zeros.</summary>
+		private float[] m_data = new float[0];
+
+		/// <summary>Reads what SetData wrote, interleaved by channel; silence elsewhere.</summary>
 		public bool GetData(float[] data, int offsetSamples)
 		{
 			Array.Clear(data, 0, data.Length);
+			int start = offsetSamples * channels;
+			for (int i = 0; i < data.Length && start + i < m_data.Length; i++)
+			{
+				data[i] = m_data[start + i];
+			}
+			return true;
+		}
+
+		public bool SetData(float[] data, int offsetSamples)
+		{
+			int start = offsetSamples * channels;
+			if (m_data.Length < start + data.Length)
+			{
+				Array.Resize(ref m_data, start + data.Length);
+			}
+			Array.Copy(data, 0, m_data, start, data.Length);
 			return true;
 		}
 	}
