@@ -1,0 +1,55 @@
+using CoreFramework;
+
+namespace FrameworkOverlay
+{
+	/// <summary>
+	/// The startup scene's director: signs in, connects with the player's saved data, waits for the
+	/// language (OnLanguageLoaded) and for the player's progress, then calls OnSuccessfullyConnected.
+	/// </summary>
+	public class StartupLocalDirector : LocalDirector
+	{
+		protected LocalisationService m_localisationService = null;
+
+		private ConnectionService m_connectionService = null;
+
+		protected override void OnRegisteringLocalServices()
+		{
+			m_localisationService = GlobalDirector.Service<LocalisationService>();
+			m_connectionService = GlobalDirector.Service<ConnectionService>();
+		}
+
+		protected override void StartInitialisedState()
+		{
+			m_connectionService.CallWhenConnected(OnConnected);
+			m_connectionService.Connect();
+		}
+
+		protected virtual void OnLanguageLoaded()
+		{
+		}
+
+		protected virtual void OnSuccessfullyConnected()
+		{
+		}
+
+		private void OnConnected()
+		{
+			if (m_localisationService.m_loaded)
+			{
+				OnLanguageReady();
+			}
+			else
+			{
+				m_localisationService.OnLanguageChanged += OnLanguageReady;
+			}
+		}
+
+		private void OnLanguageReady()
+		{
+			m_localisationService.OnLanguageChanged -= OnLanguageReady;
+			OnLanguageLoaded();
+			// The player's progress is loaded once connected; the game starts only after it is.
+			GlobalDirector.Service<PlayerProgressionService>().CallWhenConnected(OnSuccessfullyConnected);
+		}
+	}
+}

@@ -1,0 +1,105 @@
+using System.Linq;
+
+using Backends;
+using CoreFramework;
+using FrameworkOverlay;
+using Xunit;
+
+namespace JaldaZa.Tests
+{
+	public class BootTests
+	{
+		private static int[] Balances()
+		{
+			var bank = GlobalDirector.Service<BankService>();
+			return new[] { bank.GetBalance("credits"), bank.GetBalance("premium"), bank.GetBalance("trainingToken") };
+		}
+
+		[Fact]
+		public void ANewPlayerBootsToTheMainMenuAndASecondStartFindsThem()
+		{
+			using var game = new GameHarness(false);
+			var popups = GlobalDirector.Service<PopupService>();
+			game.StepUntil(() => popups.CurrentPopupID == PopupIdentifiers.k_popupGameConnecting);
+			var connecting = popups.CurrentPopup;
+			game.RunToMainMenu();
+
+			Assert.Equal(GlobalDirector.Service<LocalisationService>().GetFrameworkText("PopupConnecting"), connecting.BodyText);
+			Assert.NotEqual("PopupConnecting", connecting.BodyText);
+			Assert.True(connecting == null);
+			Assert.Equal(new[] { "CancelAll", "Schedule AppRetention 3.00:00:00" }, NotificationsStub.s_calls);
+			var audio = GlobalDirector.Service<AudioService>();
+			Assert.Equal(AudioIdentifiers.k_musicMenu, audio.LastMusicID);
+			Assert.True(audio.Music.volume < 1f);
+			game.StepSeconds(1f);
+			Assert.Equal(1f, audio.Music.volume);
+			Assert.Equal(new[] { 200, 10, 2 }, Balances());
+
+			string player = GlobalDirector.Service<LoginService>().m_playFabID;
+			GlobalDirector.Service<BankService>().Withdraw("credits", 50);
+			game.StepFrames(1);
+			game.Restart();
+
+			Assert.Equal(player, GlobalDirector.Service<LoginService>().m_playFabID);
+			Assert.Equal(new[] { 150, 10, 2 }, Balances());
+		}
+
+		[Fact]
+		public void TutorialPopupsShowOnceAndGatedOnesOnlyWhileTheTutorialIsUnfinished()
+		{
+			using var game = new GameHarness();
+			var tutorial = GlobalDirector.Service<TutorialService>();
+			var outfit = tutorial.ShowCustomiseOutfit();
+			Assert.NotNull(tutorial.ShowCustomiseOutfit());
+			outfit.RequestDismiss();
+			Assert.Null(tutorial.ShowCustomiseOutfit());
+			Assert.NotNull(tutorial.ShowFightIconWin());
+			Assert.Null(tutorial.ShowFightIconWin());
+			Assert.NotNull(tutorial.ShowFullConfidence());
+
+			GlobalDirector.Service<GameProgressService>().SetTutorialCompleted();
+			game.StepFrames(1);
+			game.Restart();
+
+			tutorial = GlobalDirector.Service<TutorialService>();
+			Assert.Null(tutorial.ShowCustomiseOutfit());
+			Assert.Null(tutorial.ShowFullConfidence());
+			Assert.Null(tutorial.ShowFightIconWin());
+		}
+
+		[Fact]
+		public void TheRatingRequestIsMadeOnceUnlessForced()
+		{
+			using var game = new GameHarness();
+			var rating = GlobalDirector.Service<RatingService>();
+			var popups = GlobalDirector.Service<PopupService>();
+			rating.RequestRating();
+			rating.RequestRating();
+			Assert.Equal(PopupIdentifiers.k_popupGameRate, popups.CurrentPopupID);
+			Assert.Empty(popups.QueuedPopupIDs);
+			((PopupYesNoView)popups.CurrentPopup).OnConfirmPressed();
+			Assert.Equal(new[] { "OpenRatingPage" }, StoreRatingStub.s_calls);
+
+			game.Restart();
+			rating = GlobalDirector.Service<RatingService>();
+			Assert.True(rating.Requested);
+			rating.RequestRating();
+			Assert.Null(GlobalDirector.Service<PopupService>().CurrentPopup);
+			rating.ForceRating();
+			Assert.Equal(PopupIdentifiers.k_popupGameRate, GlobalDirector.Service<PopupService>().CurrentPopupID);
+		}
+
+		[Fact]
+		public void AdPlacementsReachTheAdNetwork()
+		{
+			using var game = new GameHarness();
+			Assert.Equal(new[] { "Banner" }, AdNetworkStub.s_calls);
+
+			bool? unlocked = null;
+			GlobalDirector.Service<GameTransactionService>().TryToUnlock(new UnlockData() { m_unlockType = "ad" }, paid => unlocked = paid);
+
+			Assert.True(unlocked);
+			Assert.Equal(new[] { "Banner", "Rewarded" }, AdNetworkStub.s_calls);
+		}
+	}
+}
