@@ -101,5 +101,49 @@ namespace JaldaZa.Tests
 			Assert.True(unlocked);
 			Assert.Equal(new[] { "Banner", "Rewarded" }, AdNetworkStub.s_calls);
 		}
+	
+
+		[Fact]
+		public void OnlyAPaidPurchaseCreditsItsRewardsAndMarksAPurchaseMade()
+		{
+			using var game = new GameHarness();
+			var iap = GlobalDirector.Service<IAPService>();
+			var statuses = new System.Collections.Generic.List<PurchaseStatus>();
+			var product = iap.GetProducts().First(p => p.m_rewards.GetCurrencyAmount("premium") > 0);
+
+			iap.BuyProductID(product.m_id, statuses.Add);
+			BillingStub.s_testAnswer = BillingStub.Answer.InvalidReceipt;
+			iap.BuyProductID(product.m_id, statuses.Add);
+			Assert.Equal(10, Balances()[1]);
+			BillingStub.s_testAnswer = BillingStub.Answer.Paid;
+			iap.BuyProductID(product.m_id, statuses.Add);
+			game.StepFrames(1);
+
+			Assert.Equal(new[] { PurchaseStatus.Failed, PurchaseStatus.InvalidReceipt, PurchaseStatus.Success }, statuses);
+			Assert.Equal(10 + product.m_rewards.GetCurrencyAmount("premium"), Balances()[1]);
+			game.Restart();
+			Assert.True(GlobalDirector.Service<PlayerProgressionService>().PurchaseMade);
+		}
+	
+
+		[Fact]
+		public void AfterTheTutorialTheMainMenuShowsTheServersNewsFirst()
+		{
+			using var game = new GameHarness();
+			GlobalDirector.Service<GameProgressService>().SetTutorialCompleted();
+			game.StepFrames(1);
+			GameServerStub.s_news.Add(new GameServerStub.Message() { m_title = "Hello", m_body = "News", m_amount = 5 });
+			game.Restart();
+
+			var animator = UnityEngine.Object.FindObjectOfType<MainMenuView>().FSMAnimator;
+			animator.Play("Init");
+			var popups = GlobalDirector.Service<PopupService>();
+			Assert.Equal(PopupIdentifiers.k_popupGameNews, popups.CurrentPopupID);
+			Assert.Equal("Hello", popups.CurrentPopup.HeaderText);
+			int triggers = animator.TriggerHistory.Count;
+			popups.CurrentPopup.RequestDismiss();
+			Assert.Equal(triggers + 1, animator.TriggerHistory.Count);
+			Assert.False(GlobalDirector.Service<UserMessageService>().HasNews());
+		}
 	}
 }

@@ -28,6 +28,7 @@ namespace JaldaZa.Tests
 		{
 			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", m_dataPath);
 			Application.logMessageReceived += OnLog;
+			ClearServerAndStore();
 			Start(runToMainMenu);
 		}
 
@@ -37,7 +38,8 @@ namespace JaldaZa.Tests
 		}
 
 		/// <summary>
-		/// A second start of the app: the engine and the stand-ins' records are cleared, the data kept.
+		/// A second start of the app: the engine and the stand-ins' records are cleared; the data, the
+		/// server's news and the billing answer are kept.
 		/// </summary>
 		public void Restart()
 		{
@@ -89,7 +91,8 @@ namespace JaldaZa.Tests
 		{
 			Application.logMessageReceived -= OnLog;
 			EngineLoop.Reset();
-			ClearBackends();
+			ClearRecords();
+			ClearServerAndStore();
 			if (Directory.Exists(m_dataPath))
 			{
 				Directory.Delete(m_dataPath, true);
@@ -99,7 +102,7 @@ namespace JaldaZa.Tests
 		private void Start(bool runToMainMenu)
 		{
 			EngineLoop.Reset();
-			ClearBackends();
+			ClearRecords();
 			m_errors.Clear();
 			GameScenes.Register();
 			GameScenes.Boot();
@@ -117,13 +120,17 @@ namespace JaldaZa.Tests
 			}
 		}
 
-		private static void ClearBackends()
+		private static void ClearServerAndStore()
+		{
+			BillingStub.s_testAnswer = BillingStub.Answer.NotPaid;
+			GameServerStub.s_news.Clear();
+		}
+
+		private static void ClearRecords()
 		{
 			AdNetworkStub.s_calls.Clear();
 			AnalyticsStub.s_calls.Clear();
 			BillingStub.s_calls.Clear();
-			BillingStub.s_testAnswer = BillingStub.Answer.NotPaid;
-			GameServerStub.s_news.Clear();
 			NotificationsStub.s_calls.Clear();
 			PlatformAchievementsStub.s_calls.Clear();
 			StoreRatingStub.s_calls.Clear();
