@@ -49,9 +49,8 @@ namespace JaldaZa
             // With 8 rewards each section spans 45 degrees.
             m_sectionAngle = 360f / m_sectionAmount;
 
-            // Mathf.Sin takes radians while m_sectionAngle is in degrees. With 45 degrees this
-            // gives |sin(22.5)|*0.5, about 0.25.
-            float sectionSpace = Mathf.Abs(Mathf.Sin(m_sectionAngle * 0.5f) * 0.5f);
+            // With 45 degrees this gives |sin(22.5 degrees)|*0.5, about 0.19.
+            float sectionSpace = Mathf.Abs(Mathf.Sin(m_sectionAngle * 0.5f * Mathf.Deg2Rad) * 0.5f);
             m_view.SectionsHolder.anchorMin = new Vector3(0.5f - sectionSpace, 0.5f);
             m_view.SectionsHolder.anchorMax = new Vector3(0.5f + sectionSpace, 1f);
 
