@@ -68,7 +68,7 @@ namespace JaldaZa.Tests
 		}
 
 		[Fact]
-		public void TheRatingRequestIsMadeOnceUnlessForced()
+		public void TheRatingRequestIsMadeOnceAndTheSettingsButtonForcesIt()
 		{
 			using var game = new GameHarness();
 			var rating = GlobalDirector.Service<RatingService>();
@@ -82,11 +82,17 @@ namespace JaldaZa.Tests
 
 			game.Restart();
 			rating = GlobalDirector.Service<RatingService>();
+			popups = GlobalDirector.Service<PopupService>();
 			Assert.True(rating.Requested);
 			rating.RequestRating();
-			Assert.Null(GlobalDirector.Service<PopupService>().CurrentPopup);
-			rating.ForceRating();
-			Assert.Equal(PopupIdentifiers.k_popupGameRate, GlobalDirector.Service<PopupService>().CurrentPopupID);
+			Assert.Null(popups.CurrentPopup);
+			GlobalDirector.Service<SceneService>().LoadSceneAdditively(SceneIdentifiers.k_settings);
+			game.StepUntil(() => GameHarness.ActiveScene == SceneIdentifiers.k_settings);
+			game.StepFrames(1);
+			var view = UnityEngine.Object.FindObjectOfType<SettingsView>();
+			view.FSMAnimator.Play("Idle");
+			view.OnRatePressed();
+			Assert.Equal(PopupIdentifiers.k_popupGameRate, popups.CurrentPopupID);
 		}
 
 		[Fact]
@@ -97,11 +103,23 @@ namespace JaldaZa.Tests
 
 			bool? unlocked = null;
 			GlobalDirector.Service<GameTransactionService>().TryToUnlock(new UnlockData() { m_unlockType = "ad" }, paid => unlocked = paid);
-
 			Assert.True(unlocked);
-			Assert.Equal(new[] { "Banner", "Rewarded" }, AdNetworkStub.s_calls);
+
+			// Leaving the rewards after a fight shows an interstitial, once.
+			var factory = GlobalDirector.Factory<CharacterFactory>();
+			var fighter = factory.CreateCharacter(factory.GetRecruitData("League00")).CharacterModel;
+			GlobalDirector.Service<GameProgressService>().AddCharacter(fighter);
+			RewardsLocalDirector.s_characterID = fighter.m_id;
+			RewardsLocalDirector.s_rewards = new RewardsContainer();
+			RewardsLocalDirector.s_showInterstitial = true;
+			GlobalDirector.Service<SceneService>().LoadSceneAdditively(SceneIdentifiers.k_rewards);
+			game.StepSeconds(5f);
+			UnityEngine.Object.FindObjectOfType<RewardsView>().OnBackTapped();
+			game.StepFrames(2);
+
+			Assert.Equal(new[] { "Banner", "Rewarded", "Interstitial" }, AdNetworkStub.s_calls);
+			Assert.Equal(SceneIdentifiers.k_mainMenu, GameHarness.ActiveScene);
 		}
-	
 
 		[Fact]
 		public void OnlyAPaidPurchaseCreditsItsRewardsAndMarksAPurchaseMade()
