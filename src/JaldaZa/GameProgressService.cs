@@ -25,6 +25,7 @@ namespace JaldaZa
         private const string k_keyLeagues = "Leagues";
         private const string k_keyTrainings = "Train";
         private const string k_keyStats = "Stats";
+        private const string k_keyBodies = "Bodies";
         private const string k_keyBodiesRevealed = "BodiesR";
         private const string k_keyBodiesNew = "BodiesN";
         private const string k_keyHairs = "Hairs";
@@ -44,10 +45,6 @@ namespace JaldaZa
         private List<string> m_defeated = new List<string>();
         private List<string> m_unlockedLeagues = new List<string>();
         private List<string> m_unlockedTrainings = new List<string>();
-        /// <summary>
-        /// Unlocked bodies are read from and written to disk nowhere in this class, unlike hairs
-        /// and suits, so they start empty after every load.
-        /// </summary>
         private CompactListInt m_unlockedBodies = new CompactListInt();
         private CompactListInt m_revealedBodies = new CompactListInt();
         private CompactListInt m_newBodies = new CompactListInt();
@@ -539,6 +536,11 @@ namespace JaldaZa
                 jsonData.Add(k_keyTrainings, JsonWrapper.SerializeListOfTypes(m_unlockedTrainings));
             }
 
+            if (m_unlockedBodies.Count > 0)
+            {
+                jsonData.Add(k_keyBodies, m_unlockedBodies.Serialize());
+            }
+
             if (m_revealedBodies.Count > 0)
             {
                 jsonData.Add(k_keyBodiesRevealed, m_revealedBodies.Serialize());
@@ -633,6 +635,11 @@ namespace JaldaZa
             if (jsonData.ContainsKey(k_keyStats))
             {
                 m_playerStats.Deserialize(jsonData[k_keyStats]);
+            }
+
+            if (jsonData.ContainsKey(k_keyBodies))
+            {
+                m_unlockedBodies.Deserialize(jsonData[k_keyBodies]);
             }
 
             if (jsonData.ContainsKey(k_keyBodiesRevealed))
