@@ -276,6 +276,7 @@ namespace JaldaZa
 				List<OutfitData> unlockedSuits = m_outfitService.GetUnlockedSuits(m_leagueData.m_id);
 				// Assumes at least one unlocked suit exists for the league; GetFirst is called on
 				// the list without a count check.
+				m_outfitService.ApplyOutfitPart(m_characterModel, OutfitIdentifiers.k_typeSuit, unlockedSuits.GetFirst().m_index);
 				m_characterController.SetSuit(unlockedSuits.GetFirst().m_index);
 				m_gameProgressService.RequestSave();
 			}
@@ -634,7 +635,7 @@ namespace JaldaZa
 		{
 			RegisterBackButton();
 
-			m_slotLeagueID = m_slotsService.GetSlotLeague(m_currentIndex);
+			m_slotLeagueID = m_slotsService.GetSlotLeague(m_slotsOrder[m_currentIndex]);
 
 			LeagueData leagueData = m_leagueService.GetLeague(m_slotLeagueID);
 			m_view.SetLeague(leagueData, false);

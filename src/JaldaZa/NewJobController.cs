@@ -110,6 +110,7 @@ namespace JaldaZa
                 // Assumes the league has at least one unlocked suit. The first one in the list is
                 // both equipped and forced in customise.
                 List<OutfitData> suits = m_outfitService.GetUnlockedSuits(m_leagueData.m_id);
+                m_outfitService.ApplyOutfitPart(m_characterModel, OutfitIdentifiers.k_typeSuit, suits.GetFirst().m_index);
                 m_characterController.SetSuit(suits.GetFirst().m_index);
                 // The save is requested before the customise scene reads the forced values.
                 m_gameProgressService.RequestSave();
