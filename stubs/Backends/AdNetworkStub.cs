@@ -1,6 +1,7 @@
 // Stand-in for the ad network's SDK: the banner and interstitials show nothing (an interstitial closes at
-// once), and a rewarded ad is always ready and reports itself watched. Every request is recorded in
-// s_calls for a test to read.
+// once), and a rewarded ad is always ready and reports itself watched, at once unless a test holds it
+// playing (s_testHoldRewarded) until it calls FinishRewarded. Every request is recorded in s_calls for a
+// test to read.
 using System;
 using System.Collections.Generic;
 
@@ -26,10 +27,25 @@ namespace Backends
 			return true;
 		}
 
+		public static bool s_testHoldRewarded = false;
+		private static Action<bool> s_playingRewarded = null;
+
 		public static void ShowRewarded(Action<bool> onFinished)
 		{
 			s_calls.Add("Rewarded");
+			if (s_testHoldRewarded)
+			{
+				s_playingRewarded = onFinished;
+				return;
+			}
 			onFinished(true);
+		}
+
+		public static void FinishRewarded(bool watched)
+		{
+			Action<bool> onFinished = s_playingRewarded;
+			s_playingRewarded = null;
+			onFinished(watched);
 		}
 	}
 }

@@ -124,6 +124,7 @@ namespace JaldaZa.Tests
 		{
 			BillingStub.s_testAnswer = BillingStub.Answer.NotPaid;
 			GameServerStub.s_news.Clear();
+			AdNetworkStub.s_testHoldRewarded = false;
 		}
 
 		private static void ClearRecords()

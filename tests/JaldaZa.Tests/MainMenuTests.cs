@@ -53,23 +53,15 @@ namespace JaldaZa.Tests
 		}
 
 		[Fact]
-		public void AfterTheTutorialNewsShowsFirstIdleTurnsToAttractAndTheButtonsOpenTheirScenes()
+		public void AfterTheTutorialIdleTurnsToAttractAndTheButtonsOpenTheirScenes()
 		{
-			using var game = new GameHarness(false);
-			GameServerStub.s_news.Add(new GameServerStub.Message() { m_title = "Hello", m_body = "News" });
-			game.RunToMainMenu();
+			// The news shown first is BootTests.AfterTheTutorialTheMainMenuShowsTheServersNewsFirst.
+			using var game = new GameHarness();
 			ReopenMenu(game);
 			Assert.All(Gated(), shown => Assert.True(shown));
 
 			var animator = View.FSMAnimator;
 			var popups = GlobalDirector.Service<PopupService>();
-			int triggers = animator.TriggerHistory.Count;
-			animator.Play("Init");
-			Assert.Equal("News", popups.CurrentPopup.BodyText);
-			Assert.Equal(triggers, animator.TriggerHistory.Count);
-			popups.CurrentPopup.RequestDismiss();
-			Assert.Equal(triggers + 1, animator.TriggerHistory.Count);
-
 			animator.Play("Idle");
 			Assert.Equal(FirstEncountersIdentifiers.k_menu, popups.CurrentPopupID);
 			popups.CurrentPopup.RequestDismiss();

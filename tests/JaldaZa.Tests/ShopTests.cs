@@ -87,5 +87,49 @@ namespace JaldaZa.Tests
 			Assert.False(Child<Transform>(Object.FindObjectOfType<ShopView>(), "adFreeObject").gameObject.activeSelf);
 			Assert.Empty(game.m_errors);
 		}
+			[Fact]
+		public void AWatchedAdDepositsTheViewsRewardAndASecondRequestWhileItPlaysIsIgnored()
+		{
+			using var game = new GameHarness();
+			OpenShop(game).FSMAnimator.Play("Idle");
+			var watch = Object.FindObjectOfType<WatchForRewardView>();
+			var reward = (CurrencyItem)Field(watch, "m_currencyItem");
+			reward.m_currencyID = "credits";
+			reward.m_value = 50;
+			var popups = GlobalDirector.Service<PopupService>();
+			AdNetworkStub.s_testHoldRewarded = true;
+			watch.OnWatchAd();
+			Assert.Equal(PopupIdentifiers.k_popupGameQuestion, popups.CurrentPopupID);
+			((PopupYesNoView)popups.CurrentPopup).OnConfirmPressed();
+			watch.OnWatchAd();
+			Assert.Null(popups.CurrentPopup);
+			Assert.Single(AdNetworkStub.s_calls, "Rewarded");
+
+			AdNetworkStub.FinishRewarded(true);
+			Assert.Equal(250, GlobalDirector.Service<BankService>().GetBalance("credits"));
+			Assert.Equal("Source credits,50,Reward,ShopAd", AnalyticsStub.s_calls.Last());
+			Assert.Equal(Text("VideoRewardBodyFormat", "50 credits"), popups.CurrentPopup.BodyText);
+		}
+
+		[Fact]
+		public void OnePremiumConvertsToTenCreditsOnYesAndWithoutPremiumNothingChanges()
+		{
+			using var game = new GameHarness();
+			OpenShop(game);
+			var convert = Object.FindObjectOfType<ConvertCurrencyView>();
+			var bank = GlobalDirector.Service<BankService>();
+			var popups = GlobalDirector.Service<PopupService>();
+			convert.OnConvertRequested();
+			Assert.Equal(Text("ConversionBody", Text("PremiumCost", 1), Text("CreditDisplay", 10)), popups.CurrentPopup.BodyText);
+			((PopupYesNoView)popups.CurrentPopup).OnConfirmPressed();
+			Assert.Equal(new[] { 210, 9 }, new[] { bank.GetBalance("credits"), bank.GetBalance("premium") });
+			Assert.Equal(new[] { "Sink premium,1,Conversion,credits", "Source credits,10,Conversion,premium" }, AnalyticsStub.s_calls.TakeLast(2));
+
+			bank.SetBalance("premium", 0);
+			convert.OnConvertRequested();
+			((PopupYesNoView)popups.CurrentPopup).OnConfirmPressed();
+			Assert.Equal(Text("CantAffordBodyNoShop", Text("PremiumCost", 1)), popups.CurrentPopup.BodyText);
+			Assert.Equal(new[] { 210, 0 }, new[] { bank.GetBalance("credits"), bank.GetBalance("premium") });
+		}
 	}
 }
