@@ -25,32 +25,37 @@ namespace JaldaZa.Tests
 		}
 
 		/// <summary>
-		/// Recruits the slot's first fighter as CharacterDetails does and opens FightChoice as its Fight button does.
+		/// Recruits the slot's first fighter as CharacterDetails does.
 		/// </summary>
-		private static CharacterModel OpenFightChoice(GameHarness game)
-		{
-			var progress = GlobalDirector.Service<GameProgressService>();
-			var player = GlobalDirector.Factory<CharacterFactory>().CreateCharacter("Model00").CharacterModel;
-			player.IncreaseMaxHP(player.m_characterData.m_hpYielded);
-			progress.AddCharacter(player);
-			FightChoiceLocalDirector.s_leagueID = player.m_league;
-			FightChoiceLocalDirector.s_playerCharacterID = player.m_id;
-			GlobalDirector.Service<SceneService>().SwitchToScene(SceneIdentifiers.k_fightChoice);
-			game.StepFrames(2);
-			return player;
-		}
-
-
-		/// <summary>
-		/// Recruits the slot's first fighter and hands FightLocalDirector the pair as FightChoice does, then
-		/// opens Fight; the characters' animators get the "Attack" sub-state behaviour their controller holds.
-		/// </summary>
-		private static FightView OpenFight(GameHarness game, string opponentID = "Model01")
+		private static CharacterModel Recruit()
 		{
 			var player = GlobalDirector.Factory<CharacterFactory>().CreateCharacter("Model00").CharacterModel;
 			player.IncreaseMaxHP(player.m_characterData.m_hpYielded);
 			GlobalDirector.Service<GameProgressService>().AddCharacter(player);
-			FightLocalDirector.s_playerCharacterID = player.m_id;
+			return player;
+		}
+
+		/// <summary>
+		/// Opens FightChoice for the fighter as the CharacterDetails Fight button does.
+		/// </summary>
+		private static FightChoiceView OpenFightChoice(GameHarness game, CharacterModel player)
+		{
+			FightChoiceLocalDirector.s_leagueID = player.m_league;
+			FightChoiceLocalDirector.s_playerCharacterID = player.m_id;
+			GlobalDirector.Service<SceneService>().SwitchToScene(SceneIdentifiers.k_fightChoice);
+			game.StepFrames(2);
+			var view = Find<FightChoiceView>();
+			view.FSMAnimator.Play("Initialise");
+			return view;
+		}
+
+		/// <summary>
+		/// Hands FightLocalDirector the pair as FightChoice does (recruiting the fighter first), then opens Fight;
+		/// the characters' animators get the "Attack" sub-state behaviour their controller holds.
+		/// </summary>
+		private static FightView OpenFight(GameHarness game, string opponentID = "Model01", bool recruit = true)
+		{
+			FightLocalDirector.s_playerCharacterID = recruit ? Recruit().m_id : "Model00";
 			FightLocalDirector.s_opponentCharacterID = opponentID;
 			GlobalDirector.Service<SceneService>().SwitchToScene(SceneIdentifiers.k_fight);
 			game.StepFrames(1);
@@ -100,11 +105,10 @@ namespace JaldaZa.Tests
 		public void FightChoiceRevealsTheFirstUndefeatedOpponentAndHandsTheFightOver()
 		{
 			using var game = new GameHarness();
-			var player = OpenFightChoice(game);
-			var view = Find<FightChoiceView>();
+			var player = Recruit();
+			var view = OpenFightChoice(game, player);
 			var animator = view.FSMAnimator;
-			Assert.True(animator.IsTriggerSet("Next"));
-			animator.Play("Initialise");
+			Assert.Equal(new[] { "Next", "Reveal" }, animator.TriggerHistory);
 			Assert.True(animator.IsTriggerSet("Reveal"));
 			Assert.False(animator.GetBool("Boss"));
 			Assert.Equal("Prize: +75 credits", Text(view, "victoryPrizeText"));
@@ -120,6 +124,38 @@ namespace JaldaZa.Tests
 			Assert.Equal(SceneIdentifiers.k_fight, GameHarness.ActiveScene);
 		}
 	
+		[Fact]
+		public void FightChoiceMakesTheChampionABossAndARandomOpponentOnceAllAreBeaten()
+		{
+			using var game = new GameHarness();
+			var progress = GlobalDirector.Service<GameProgressService>();
+			progress.Defeated.Add("Model01");
+			var player = Recruit();
+			var view = OpenFightChoice(game, player);
+			Assert.True(view.FSMAnimator.GetBool("Boss"));
+			Assert.Equal(("Prize: +200 credits", "Top model"), (Text(view, "victoryPrizeText"), Text(view, "topModelTitle")));
+
+			progress.Defeated.Add("Model02");
+			view = OpenFightChoice(game, player);
+			Assert.False(view.FSMAnimator.GetBool("Boss"));
+			Assert.Equal(("Prize: +300 credits", "Model"), (Text(view, "victoryPrizeText"), Text(view, "topModelTitle")));
+			view.FSMAnimator.Play("Reveal");
+			view.TriggerRevealDone();
+			view.OnContinuePressed();
+			view.FSMAnimator.Play("Regular");
+			view.OnFightPressed();
+			var opponent = FightLocalDirector.s_opponentModel;
+			Assert.Equal(("ExtraOpponent", false), (FightLocalDirector.s_opponentCharacterID, opponent.m_progressionCharacter));
+			Assert.Matches("^\\S+ \\S+$", opponent.m_name);
+			Assert.InRange(opponent.m_scale, 0.8f, 1.1f);
+			Assert.Contains(opponent.m_maxHP, new[] { 600, 700, 800 });
+			Assert.Equal(opponent.m_maxHP, opponent.m_currentHP);
+			Assert.Contains(opponent.Outfit.m_suitIndex, GlobalDirector.Service<OutfitService>().GetUnlockedOutfitsFromStartLeague("League00").Select(o => o.m_index));
+			game.StepFrames(2);
+			Assert.Equal(opponent.m_currentHP, HP(Find<FightView>(), "opponent"));
+			NoErrors(game);
+		}
+
 		private static void NoErrors(GameHarness game)
 		{
 			// The placeholder character prefab has no sprite renderers for its outfit sheets.
@@ -130,14 +166,17 @@ namespace JaldaZa.Tests
 		/// <summary>
 		/// Opens the fight, waits for the music to be read, and dismisses the first fight's two popups.
 		/// </summary>
-		private static FightView StartFight(GameHarness game, string opponentID = "Model01")
+		private static FightView StartFight(GameHarness game, string opponentID = "Model01", bool recruit = true)
 		{
-			var view = OpenFight(game, opponentID);
+			var view = OpenFight(game, opponentID, recruit);
+			game.StepFrames(3);
 			view.FSMAnimator.Play("Start");
 			view.FSMAnimator.Play("Choosing");
 			var popups = GlobalDirector.Service<PopupService>();
-			popups.CurrentPopup.RequestDismiss();
-			popups.CurrentPopup.RequestDismiss();
+			while (popups.CurrentPopup != null)
+			{
+				popups.CurrentPopup.RequestDismiss();
+			}
 			return view;
 		}
 
@@ -179,6 +218,62 @@ namespace JaldaZa.Tests
 
 			game.Restart();
 			Assert.Equal(hp, GlobalDirector.Service<GameProgressService>().GetCharacter("Model00").m_currentHP);
+		}
+	
+		[Fact]
+		public void TheTutorialFightHidesAutoFightIgnoresTheFirstRoundsIconsThenForcesAWinAndALoss()
+		{
+			using var game = new GameHarness();
+			var view = StartFight(game);
+			Assert.False(view.transform.Find("autoFightButton").gameObject.activeSelf);
+			Assert.False(view.transform.Find("fastforwardButton").gameObject.activeSelf);
+			var popups = GlobalDirector.Service<PopupService>();
+			Round(game, view, view.OnRockPressed);
+			Assert.Null(popups.CurrentPopup);
+
+			int opponent = HP(view, "opponent");
+			Round(game, view, view.OnRockPressed, () =>
+			{
+				Assert.Equal("Tutorial_FightIconWin", popups.CurrentPopupID);
+				view.OnPlayerIconPressed();
+			});
+			Assert.Equal(opponent - 150, HP(view, "opponent"));
+			int player = HP(view, "player");
+			Round(game, view, view.OnRockPressed, () =>
+			{
+				Assert.Equal("Tutorial_FightIconLose", popups.CurrentPopupID);
+				view.OnOpponentIconPressed();
+			});
+			Assert.Equal(player - 50, HP(view, "player"));
+			Assert.True(GlobalDirector.Service<TutorialService>().IsTutorialComplete());
+			NoErrors(game);
+		}
+
+		[Fact]
+		public void AfterTheTutorialAutoFightChainsRoundsFastForwardsAndBackMidFightForfeits()
+		{
+			using var game = new GameHarness();
+			GlobalDirector.Service<GameProgressService>().SetTutorialCompleted();
+			var view = StartFight(game);
+			Assert.True(view.transform.Find("autoFightButton").gameObject.activeSelf);
+			view.OnFastForwardToggled(true);
+			Assert.Equal(2f, Time.timeScale);
+			Assert.Equal("Perform", Round(game, view, () => view.OnAutoFightToggled(true)));
+
+			GlobalDirector.Service<InputService>().OnBackButtonPressed();
+			Assert.Equal(0f, Time.timeScale);
+			var popup = (PopupYesNoView)GlobalDirector.Service<PopupService>().CurrentPopup;
+			Assert.Equal("Forfeit?", popup.HeaderText);
+			popup.OnConfirmPressed();
+			game.StepFrames(2);
+			Assert.Equal(SceneIdentifiers.k_characterDetails, GameHarness.ActiveScene);
+			Assert.Equal(new[] { "Banner", "Interstitial" }, AdNetworkStub.s_calls);
+			var progress = GlobalDirector.Service<GameProgressService>();
+			Assert.Equal((1, 1), (progress.Stats.m_forfeit, progress.GetCharacter("Model00").Stats.m_forfeit));
+			NoErrors(game);
+
+			game.Restart();
+			Assert.Equal(1, GlobalDirector.Service<GameProgressService>().Stats.m_forfeit);
 		}
 	}
 }
