@@ -116,7 +116,7 @@ namespace JaldaZa
 		{
 			m_walking = true;
 
-			m_audioService.PlaySFX(AudioIdentifiers.k_buttonPressed);
+			m_audioService.PlaySFX(AudioIdentifiers.k_sfxMinigameWalkTap);
 
 			// A tap moves the marker by a fixed WalkSpeed step, not scaled by frame time, while
 			// idle drift below is scaled per second.
