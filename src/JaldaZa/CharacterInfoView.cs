@@ -129,7 +129,7 @@ namespace JaldaZa
         {
             if(m_characterModel != null)
             {
-                return string.Format(k_hpFormat, m_characterModel.m_currentHP);
+                return string.Format(k_hpFormat, m_characterModel.m_maxHP);
             }
 
             return string.Format(k_hpFormat, m_characterData.m_baseHP);

@@ -171,6 +171,7 @@ namespace JaldaZa.Tests
 			Assert.Equal("Ava", Text(info, "m_name"));
 			Assert.StartsWith("500 <sprite", Text(info, "m_hp"));
 			Assert.EndsWith("(max: 600)", Text(info, "m_hp"));
+			Assert.StartsWith("600 <sprite", Text(info, "m_maxHP"));
 			var league = Get<LeagueItemView>(view, "m_leagueItemView");
 			Assert.Equal("League00".LocaliseGame(), Text(league, "m_leagueName"));
 			Assert.Equal(2, Get<List<LeagueProgressView>>(league, "m_progressItems").Count);
@@ -460,7 +461,12 @@ namespace JaldaZa.Tests
 		public void TheFactoryBuildsTheFighterToItsScale()
 		{
 			using var game = NewGame(true);
+			// The prefab's sprite renderers; the stand-in's sheets hold no sprites, so each sheet asked for is logged.
+			var sheets = Get<SpritesheetSetter>(Resources.Load<GameObject>("Prefabs/WomanTest01").GetComponent<CharacterView>(), "m_spritesheetSetter");
+			new GameObject("Torso", typeof(SpriteRenderer)).transform.SetParent(sheets.transform, false);
+			game.m_errors.Clear();
 			CharacterController fighter = GlobalDirector.Factory<CharacterFactory>().CreateCharacter("Model02");
+			Assert.Equal(new[] { "Outfits/Body1", "Outfits/Hair2", "Outfits/Suit2" }, game.m_errors.Select(error => error.Substring(error.LastIndexOf(' ') + 1)));
 			fighter.AttachTo(new GameObject("Holder").transform);
 
 			Assert.Equal("Model02", fighter.CharacterView.name);
