@@ -16,7 +16,7 @@ namespace Example
 		{
 			EngineLoop.RegisterScene(SceneIdentifiers.k_overlay);
 			EngineLoop.RegisterScene(SceneIdentifiers.k_startup, typeof(GameStartupLocalDirector));
-			EngineLoop.RegisterScene(SceneIdentifiers.k_mainMenu, typeof(MainMenuLocalDirector));
+			EngineLoop.RegisterScene(SceneIdentifiers.k_mainMenu, typeof(MainMenuLocalDirector), typeof(DebugMenuView));
 			EngineLoop.RegisterScene(SceneIdentifiers.k_shop, typeof(ShopLocalDirector), typeof(WatchForRewardView), typeof(ConvertCurrencyView));
 			EngineLoop.RegisterScene(SceneIdentifiers.k_settings, typeof(SettingsLocalDirector));
 			EngineLoop.RegisterScene(SceneIdentifiers.k_characterDetails, typeof(CharacterDetailsLocalDirector));
