@@ -199,7 +199,8 @@ namespace JaldaZa
 			}
 			CharacterModel characterModel = m_gameProgressService.GetCharacter(m_characterID);
 
-			m_currentCharacter = characterModel.m_index;
+			// The position among the owned fighters, as the navigation counts them (slots may have gaps).
+			m_currentCharacter = m_gameProgressService.GetOrderedCharacters().IndexOf(characterModel);
 
 			m_scale = characterModel.m_scale;
 
@@ -303,7 +304,7 @@ namespace JaldaZa
 			// No bounds check here; the Previous and Next buttons are hidden at the ends in the
 			// constructor, and this relies on that.
 			--m_currentCharacter;
-			m_characterID = m_gameProgressService.GetCharacterWithIndex(m_currentCharacter).m_id;
+			m_characterID = m_gameProgressService.GetOrderedCharacters()[m_currentCharacter].m_id;
 			
 			m_audioService.PlaySFX(AudioIdentifiers.k_buttonPressed);
 			
@@ -315,7 +316,7 @@ namespace JaldaZa
 		private void OnNextCharacterRequested()
 		{
 			++m_currentCharacter;
-			m_characterID = m_gameProgressService.GetCharacterWithIndex(m_currentCharacter).m_id;
+			m_characterID = m_gameProgressService.GetOrderedCharacters()[m_currentCharacter].m_id;
 			
 			m_audioService.PlaySFX(AudioIdentifiers.k_buttonPressed);
 			

@@ -150,6 +150,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<(Type, string), Object> s_cache = new Dictionary<(Type, string), Object>();
+		static readonly HashSet<string> s_missing = new HashSet<string>();
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
@@ -164,6 +165,7 @@ namespace UnityEngine
 				if (systemTypeInstance == typeof(TextAsset)) return null;
 			}
 			if (s_cache.TryGetValue((systemTypeInstance, path), out Object cached)) return cached;
+			if (s_missing.Contains(path)) return null;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			Object o;
 			if (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(GameObject)) o = EngineLoop.PlaceholderObject(name, false, true);
@@ -216,7 +218,10 @@ namespace UnityEngine
 			return o;
 		}
 
-		internal static void Reset() { s_cache.Clear(); }
+		/// <summary>Host call: the build has no asset at this path, so Load gives null (until EngineLoop.Reset).</summary>
+		public static void SetMissing(string path) { s_missing.Add(path); }
+
+		internal static void Reset() { s_cache.Clear(); s_missing.Clear(); }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute {}
