@@ -275,5 +275,56 @@ namespace JaldaZa.Tests
 			game.Restart();
 			Assert.Equal(1, GlobalDirector.Service<GameProgressService>().Stats.m_forfeit);
 		}
+	
+		[Fact]
+		public void AKnockedOutFighterIsRevivedOnceForPremiumAndLoseEndsTheFight()
+		{
+			using var game = new GameHarness();
+			var progress = GlobalDirector.Service<GameProgressService>();
+			var bank = GlobalDirector.Service<BankService>();
+			progress.SetTutorialCompleted();
+			var view = StartFight(game);
+			var fsm = view.FSMAnimator;
+			view.OnAutoLoseToggled(true);
+			for (int i = 0; i < 4; ++i)
+			{
+				Round(game, view, view.OnRockPressed);
+			}
+			Assert.Equal("Save", Round(game, view, view.OnRockPressed));
+			fsm.Play("Saving");
+			Assert.Equal("Revive 3 gems", Text(view, "reviveText"));
+			view.OnRevivePressed();
+			var popup = (PopupYesNoView)GlobalDirector.Service<PopupService>().CurrentPopup;
+			Assert.Equal(("Revive?", "Restore 150 HP for 3 gems?"), (popup.HeaderText, popup.BodyText));
+			popup.OnConfirmPressed();
+			Assert.Equal(("Choose", 150, 7), (fsm.TriggerHistory.Last(), HP(view, "player"), bank.GetBalance("premium")));
+
+			// No draw while a fighter's HP is at or below the draw damage.
+			view.OnAutoLoseToggled(false);
+			view.OnAutoWinToggled(true);
+			Round(game, view, view.OnRockPressed);
+			view.OnAutoWinToggled(false);
+			view.OnAutoLoseToggled(true);
+			Round(game, view, view.OnRockPressed);
+			Assert.Equal((50, 300), (HP(view, "player"), HP(view, "opponent")));
+			view.OnAutoLoseToggled(false);
+			string action = Round(game, view, view.OnRockPressed);
+			Assert.True(HP(view, "player") == 0 ^ HP(view, "opponent") == 200);
+			if (action == "Choose")
+			{
+				view.OnAutoLoseToggled(true);
+				action = Round(game, view, view.OnRockPressed);
+			}
+			Assert.Equal("Lost", action);
+			fsm.Play("Lost");
+			Assert.Equal((1, 1, 1), (progress.Stats.m_revives, progress.Stats.m_defeats, progress.GetCharacter("Model00").Stats.m_defeats));
+
+			view = StartFight(game, recruit: false);
+			Assert.Equal("Save", Round(game, view, view.OnRockPressed));
+			view.FSMAnimator.Play("Saving");
+			view.OnLosePressed();
+			Assert.Equal("Lost", view.FSMAnimator.TriggerHistory.Last());
+			NoErrors(game);
+		}
 	}
 }
