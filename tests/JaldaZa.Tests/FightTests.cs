@@ -180,6 +180,18 @@ namespace JaldaZa.Tests
 			return view;
 		}
 
+		/// <summary>
+		/// Wins with the auto-win toggle, then plays the Win state.
+		/// </summary>
+		private static void Win(GameHarness game, FightView view)
+		{
+			view.OnAutoWinToggled(true);
+			while (Round(game, view, view.OnRockPressed) != "Win")
+			{
+			}
+			view.FSMAnimator.Play("Win");
+		}
+
 		[Fact]
 		public void AFightStartsOnceTheMusicIsReadAndRoundsDealTheLeagueDamageWithItsOverrides()
 		{
@@ -324,6 +336,36 @@ namespace JaldaZa.Tests
 			view.FSMAnimator.Play("Saving");
 			view.OnLosePressed();
 			Assert.Equal("Lost", view.FSMAnimator.TriggerHistory.Last());
+			NoErrors(game);
+		}
+	
+		[Fact]
+		public void AWinPaysTheBracketPrizeAndAFirstWinYieldsPotentialAndRevealsTheOpponent()
+		{
+			using var game = new GameHarness();
+			var progress = GlobalDirector.Service<GameProgressService>();
+			var bank = GlobalDirector.Service<BankService>();
+			progress.SetTutorialCompleted();
+			var view = StartFight(game);
+			Win(game, view);
+			var player = progress.GetCharacter("Model00");
+			Assert.Equal((275, 700), (bank.GetBalance("credits"), player.m_maxHP));
+			Assert.Contains("Model01", progress.Defeated);
+			Assert.Equal(new[] { "Increment Win 1", "Increment PerfectWin 1", "Increment Underdog_-100 1" }, PlatformAchievementsStub.s_calls.Skip(1));
+			var rewards = RewardsLocalDirector.s_rewards.m_currencies;
+			Assert.Equal(new[] { "potential 100", "credits 75" }, rewards.Select(r => r.Key + " " + r.Value));
+			Assert.Equal((SceneIdentifiers.k_characterDetails, true), (RewardsLocalDirector.s_exitScene, RewardsLocalDirector.s_showInterstitial));
+			game.StepSeconds(1f);
+			GlobalDirector.Service<InputService>().OnBackButtonPressed();
+			game.StepFrames(2);
+			Assert.Equal(SceneIdentifiers.k_rewards, GameHarness.ActiveScene);
+
+			FightLocalDirector.s_opponentModel = GlobalDirector.Factory<CharacterFactory>().CreateRandomCharacter(player, "League00").CharacterModel;
+			view = StartFight(game, "ExtraOpponent", false);
+			Win(game, view);
+			Assert.Equal((575, 700), (bank.GetBalance("credits"), player.m_maxHP));
+			Assert.Equal(new[] { "credits 300" }, RewardsLocalDirector.s_rewards.m_currencies.Select(r => r.Key + " " + r.Value));
+			Assert.Single(progress.Defeated);
 			NoErrors(game);
 		}
 	}
