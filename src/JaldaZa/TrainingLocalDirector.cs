@@ -80,7 +80,7 @@ namespace JaldaZa
 		/// </summary>
 		private void SetDifficulty(TrainingController controller)
 		{
-			// For example a training ID of "Pose" loads "Metadata/TrainingDifficulties/PoseData"
+			// For example a training ID of "Train02" loads "Metadata/TrainingDifficulties/Train02Data"
 			// from Resources.
 			string difficultyPath = string.Format(k_difficultyPathFormat, s_trainingID);
 			TextAsset difficultyAsset = Resources.Load<TextAsset>(difficultyPath);

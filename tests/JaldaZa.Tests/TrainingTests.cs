@@ -43,7 +43,7 @@ namespace JaldaZa.Tests
 		/// training popup does, and loads Training; the scene's view map is filled as the scene
 		/// holds it. Steps until the drill has started.
 		/// </summary>
-		private static TrainingController Open<TView>(GameHarness game, string trainingID, string difficulty, out TView view) where TView : TrainingView
+		private static TrainingController Open<TView>(GameHarness game, string trainingID, string difficulty, out TView view, Action<TView> fillView = null) where TView : TrainingView
 		{
 			var fighter = GlobalDirector.Factory<CharacterFactory>().CreateCharacter("Model00").CharacterModel;
 			fighter.SetIndex(0);
@@ -63,6 +63,7 @@ namespace JaldaZa.Tests
 				drill = Placeholder<TView>(trainingID);
 				drill.transform.SetParent(director.transform, false);
 				drill.gameObject.SetActive(false);
+				fillView?.Invoke(drill);
 				Field<DictionaryStringGameObject>(director, "m_trainingView")[trainingID] = drill.gameObject;
 			};
 			SceneManager.sceneLoaded += fill;
@@ -170,6 +171,155 @@ namespace JaldaZa.Tests
 			float performance = Field<float>(controller, "m_playerSafeTime") / 20f;
 			Assert.Equal(Mathf.CeilToInt(performance * 100), GlobalDirector.Service<BankService>().GetBalance("credits") - 200);
 			NoErrors(game);
+		}
+	
+		[Fact]
+		public void PoseHitsFillTheBarMissesPauseAndTimeUpScoresPointsOverTarget()
+		{
+			using var game = new GameHarness();
+			var buttons = new List<PoseButtonView>();
+			var controller = Open(game, "Train02", TrainingIdentifiers.k_easy, out TrainPoseView view, drill =>
+			{
+				// The scene's three buttons, each with its state children.
+				for (int i = 0; i < 3; ++i)
+				{
+					var button = Placeholder<PoseButtonView>("PoseButton");
+					foreach (string state in new[] { "none", "highlight", "wrong" })
+					{
+						new GameObject(state).transform.SetParent(Field<StateComponent>(button, "m_stateComponent").transform, false);
+					}
+					buttons.Add(button);
+				}
+				Field<List<PoseButtonView>>(drill, "m_buttons").AddRange(buttons);
+			});
+			Func<PoseButtonView> lit = () => buttons.Single(b => Field<StateComponent>(b, "m_stateComponent").transform.Find("highlight").gameObject.activeSelf);
+			Func<float> bar = () => Field<float>(controller, "m_playerPosition");
+			Func<string> state = () => State(controller, typeof(TrainPoseController));
+			game.StepFrames(2);
+			Assert.Equal("Inputting", state());
+
+			view.OnButtonPressed(lit());
+			Assert.Equal(0.15f, bar(), 5);
+			view.OnButtonPressed(buttons.First(b => b != lit()));
+			Assert.Equal("Mistaking", state());
+			Assert.Equal(0f, bar(), 5);
+			Assert.Equal(AudioIdentifiers.k_sfxMinigamePoseIncorrect, GlobalDirector.Service<AudioService>().LastSFXID);
+			view.OnButtonPressed(buttons[0]);
+			Assert.Equal(0f, bar(), 5);
+			game.StepSeconds(0.45f);
+			Assert.Equal("Mistaking", state());
+			game.StepSeconds(0.1f);
+			Assert.Equal("Inputting", state());
+
+			// ValidTouch 0.15: the seventh hit fills the bar and scores a point.
+			for (int i = 0; i < 7; ++i)
+			{
+				view.OnButtonPressed(lit());
+			}
+			Assert.Equal("Posing", state());
+			Assert.Equal(1, Field<int>(controller, "m_points"));
+			game.StepUntil(() => state() == "Inputting");
+
+			// Time-up after 30 s: 1 of 5 poses, rank C and ceil(0.2 x 50) credits.
+			game.StepUntil(() => state() == "Finished");
+			Assert.Equal("Training", State(controller));
+			game.StepSeconds(2.1f);
+			Assert.Equal("Trained", State(controller));
+			Assert.Equal("C", Child(view, "rankingText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal(210, GlobalDirector.Service<BankService>().GetBalance("credits"));
+			NoErrors(game);
+		}
+	
+		[Fact]
+		public void SelfieTapsStopTheMarkerAndTheLikesAreThePoints()
+		{
+			using var game = new GameHarness();
+			var controller = Open(game, "Train03", TrainingIdentifiers.k_easy, out TrainSelfieView view);
+			Func<string, Vector2> zone = name => new Vector2(Child(view, name).GetComponent<RectTransform>().anchorMin.x, Child(view, name).GetComponent<RectTransform>().anchorMax.x);
+			Func<float> marker = () => Child(view, "playerIndicator").GetComponent<RectTransform>().anchorMin.x;
+			Action<Func<float, bool>> snap = when =>
+			{
+				game.StepUntil(() => when(marker()));
+				view.OnSelfiePressed();
+				game.StepUntil(() => State(controller, typeof(TrainSelfieController)) != "Snapping");
+			};
+			game.StepFrames(2);
+
+			// One in the perfect zone (10), one in the middle zone only (5), eight misses.
+			snap(p => zone("perfectZone").Contains(p));
+			Assert.Equal(10, Field<int>(controller, "m_points"));
+			snap(p => zone("middleZone").Contains(p) && !zone("perfectZone").Contains(p));
+			Assert.Equal(15, Field<int>(controller, "m_points"));
+			for (int i = 0; i < 8; ++i)
+			{
+				snap(p => !zone("middleZone").Contains(p));
+			}
+			Assert.Equal("10 / 10", Child(view, "attemptsText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("Finished", State(controller, typeof(TrainSelfieController)));
+
+			game.StepUntil(() => State(controller) == "Trained");
+			Assert.Equal("15", Child(view, "likesText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("C", Child(view, "rankingText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal(208, GlobalDirector.Service<BankService>().GetBalance("credits"));
+			NoErrors(game);
+		}
+	
+		[Fact]
+		public void InfoPausesAndBackMidGameAsksBeforeQuittingToTheHub()
+		{
+			using var game = new GameHarness();
+			Open(game, "Train01", TrainingIdentifiers.k_easy, out TrainWalkView view);
+			var popups = GlobalDirector.Service<PopupService>();
+			game.StepFrames(2);
+
+			view.OnInfoPressed();
+			Assert.Equal(PopupIdentifiers.k_popupTraining, popups.CurrentPopupID);
+			Assert.Equal(0f, Time.timeScale);
+			popups.CurrentPopup.RequestDismiss();
+			Assert.Equal(1f, Time.timeScale);
+
+			view.OnBackTapped();
+			var question = (PopupYesNoView)popups.CurrentPopup;
+			Assert.Equal("Quit training?", question.HeaderText);
+			Assert.Equal(0f, Time.timeScale);
+			question.OnConfirmPressed();
+			game.StepFrames(1);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(1, TrainingLocalDirector.s_trainingAds);
+			Assert.Equal(SceneIdentifiers.k_characterDetails, GameHarness.ActiveScene);
+			NoErrors(game);
+		}
+
+		[Fact]
+		public void DifficultiesOpenWithTheirLeagueAndRanksPointsAndCreditsFollowTheTrainingData()
+		{
+			using var game = new GameHarness();
+			var trainings = GlobalDirector.Service<TrainingService>();
+			var progress = GlobalDirector.Service<GameProgressService>();
+			var train02 = GlobalDirector.Service<MetadataService>().GetLoader<TrainingData>().GetItem("Train02");
+
+			// Train03 maps every difficulty to League01; Train02 maps Medium and Hard to it.
+			progress.SetLeagueUnlocked("League00");
+			Assert.Equal(new[] { "Easy" }, trainings.GetAvailableDifficulties("Train03"));
+			trainings.SetChosenDifficulty("Train02", "Hard");
+			Assert.Equal("Easy", trainings.GetChosenDifficulty("Train02"));
+			progress.SetLeagueUnlocked("League01");
+			Assert.Equal(new[] { "Easy", "Medium", "Hard" }, trainings.GetAvailableDifficulties("Train02"));
+			Assert.Equal("Hard", trainings.GetChosenDifficulty("Train02"));
+
+			// Thresholds 0.4, 0.7, 1.0 for C, B, A.
+			Assert.Equal(0, trainings.GetRankIndex(train02, 0.4f));
+			Assert.Equal(1, trainings.GetRankIndex(train02, 0.41f));
+			Assert.Equal("A", trainings.GetRank(train02, 1f));
+			Assert.Equal(38, trainings.GetCredits("Train02", "Medium", 0.5f));
+			Assert.Equal(25, trainings.GetCredits("Train02", "Unknown", 0.5f));
+
+			// League00 Hard gives 200 x 0.7 = 140 points for a B, but only 100 HP are missing.
+			var fighter = GlobalDirector.Factory<CharacterFactory>().CreateCharacter("Model00").CharacterModel;
+			fighter.IncreaseMaxHP(100);
+			Assert.Equal(140, trainings.GetTrainingPoints("League00", "Train02", "Hard", 0.6f));
+			Assert.Equal(100, trainings.TrainCharacter(fighter, "Train02", "Hard", 0.6f));
+			Assert.True(fighter.IsMaxedOut());
 		}
 	}
 }
