@@ -185,6 +185,7 @@ namespace JaldaZa
                     {
                         int incrementing = m_characterModel.IncreaseCurrentHP(m_doubleCurrency.m_value);
                         m_characterModel.m_pendingHP += incrementing;
+                        m_gameProgressService.RequestSave();
                         totalAmount += incrementing;
                     }
                     else

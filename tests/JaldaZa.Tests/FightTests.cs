@@ -192,6 +192,44 @@ namespace JaldaZa.Tests
 			view.FSMAnimator.Play("Win");
 		}
 
+		/// <summary>
+		/// Steps the Rewards screen until Next shows; returns the rewards in the order they appeared.
+		/// </summary>
+		private static List<string> RevealRewards(GameHarness game)
+		{
+			var view = Find<RewardsView>();
+			var shown = new List<string>();
+			game.StepUntil(() =>
+			{
+				foreach (string item in new[] { "trainingReward", "potentialHPReward", "outfitReward", "creditsReward" })
+				{
+					if (view.transform.Find(item + "/text").localScale.x > 0f && !shown.Contains(item))
+					{
+						shown.Add(item);
+					}
+				}
+				return view.transform.Find("nextButton").gameObject.activeSelf;
+			});
+			return shown;
+		}
+
+		/// <summary>
+		/// Hands RewardsLocalDirector a training's rewards as TrainingController does and loads Rewards.
+		/// </summary>
+		private static RewardsView OpenTrainingRewards(GameHarness game, string rank, int points, int credits)
+		{
+			RewardsLocalDirector.s_exitScene = SceneIdentifiers.k_characterDetails;
+			RewardsLocalDirector.s_rewards = new RewardsContainer();
+			RewardsLocalDirector.s_rewards.m_currencies.Add("trainingPoints", points);
+			RewardsLocalDirector.s_rewards.m_currencies.Add("credits", credits);
+			RewardsLocalDirector.s_characterID = "Model00";
+			RewardsLocalDirector.s_showInterstitial = true;
+			RewardsLocalDirector.s_trainModel = new TrainRewardModel() { m_rank = rank };
+			GlobalDirector.Service<SceneService>().LoadSceneAdditively(SceneIdentifiers.k_rewards);
+			game.StepFrames(1);
+			return Find<RewardsView>();
+		}
+
 		[Fact]
 		public void AFightStartsOnceTheMusicIsReadAndRoundsDealTheLeagueDamageWithItsOverrides()
 		{
@@ -367,6 +405,64 @@ namespace JaldaZa.Tests
 			Assert.Equal(new[] { "credits 300" }, RewardsLocalDirector.s_rewards.m_currencies.Select(r => r.Key + " " + r.Value));
 			Assert.Single(progress.Defeated);
 			NoErrors(game);
+		}
+	
+		[Fact]
+		public void AfterAChampionTheRewardsCountUpInOrderAndLeaveToLeagueDoneThroughAnInterstitial()
+		{
+			using var game = new GameHarness();
+			var progress = GlobalDirector.Service<GameProgressService>();
+			progress.SetTutorialCompleted();
+			progress.Defeated.Add("Model01");
+			var view = StartFight(game, "Model02");
+			Win(game, view);
+			Assert.True(GlobalDirector.Service<OutfitService>().IsRevealed("Suit", 2));
+			game.StepSeconds(1f);
+			view.OnBackTapped();
+			game.StepFrames(1);
+			var rewards = Find<RewardsView>();
+			rewards.OnBackTapped();
+			Assert.Equal(new[] { "potentialHPReward", "outfitReward", "creditsReward" }, RevealRewards(game));
+			Assert.Equal(SceneIdentifiers.k_rewards, GameHarness.ActiveScene);
+			Assert.Equal("Double your credits", Text(rewards, "doubleRewardText"));
+			Assert.Equal(new[] { "Banner" }, AdNetworkStub.s_calls);
+			rewards.OnBackTapped();
+			game.StepFrames(2);
+			Assert.Equal(new[] { "Banner", "Interstitial" }, AdNetworkStub.s_calls);
+			Assert.Equal(SceneIdentifiers.k_leagueDone, GameHarness.ActiveScene);
+
+			rewards = OpenTrainingRewards(game, "A", 0, 30);
+			game.StepSeconds(0.6f);
+			Assert.Equal("A", Text(rewards, "rankText"));
+			Assert.Equal(1.25f, rewards.transform.Find("rankText").localScale.x, 3);
+			Assert.True(rewards.transform.Find("starBurst").gameObject.activeSelf);
+			Assert.Equal(new[] { "creditsReward" }, RevealRewards(game));
+			NoErrors(game);
+		}
+
+		[Fact]
+		public void TheDoubleRewardPaysTheTrainingHPAgainUpToTheMaxOrTheCreditsAndClearsTheInterstitial()
+		{
+			using var game = new GameHarness();
+			var player = Recruit();
+			var rewards = OpenTrainingRewards(game, "C", 150, 30);
+			Assert.Equal(new[] { "trainingReward", "creditsReward" }, RevealRewards(game));
+			Assert.Equal("Double your confidence", Text(rewards, "doubleRewardText"));
+			rewards.OnDoubleRewardPressed();
+			Assert.Equal((600, 100, false), (player.m_currentHP, player.m_pendingHP, RewardsLocalDirector.s_showInterstitial));
+			rewards.OnBackTapped();
+			game.StepFrames(2);
+			Assert.Equal(new[] { "Banner", "Rewarded" }, AdNetworkStub.s_calls);
+			Assert.Equal(SceneIdentifiers.k_characterDetails, GameHarness.ActiveScene);
+			NoErrors(game);
+
+			game.Restart();
+			Assert.Equal(600, GlobalDirector.Service<GameProgressService>().GetCharacter("Model00").m_currentHP);
+			rewards = OpenTrainingRewards(game, "C", 0, 30);
+			RevealRewards(game);
+			Assert.Equal("Double your credits", Text(rewards, "doubleRewardText"));
+			rewards.OnDoubleRewardPressed();
+			Assert.Equal(230, GlobalDirector.Service<BankService>().GetBalance("credits"));
 		}
 	}
 }
