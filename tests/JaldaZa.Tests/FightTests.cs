@@ -8,6 +8,7 @@ using CoreFramework;
 using FrameworkOverlay;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace JaldaZa.Tests
@@ -463,6 +464,55 @@ namespace JaldaZa.Tests
 			Assert.Equal("Double your credits", Text(rewards, "doubleRewardText"));
 			rewards.OnDoubleRewardPressed();
 			Assert.Equal(230, GlobalDirector.Service<BankService>().GetBalance("credits"));
+		}
+	
+		[Fact]
+		public void TheFightDebugTogglesForceTheOpponentsMove()
+		{
+			using var game = new GameHarness();
+			GlobalDirector.Service<GameProgressService>().SetTutorialCompleted();
+			var view = StartFight(game);
+			view.OnAutoWinToggled(true);
+			Round(game, view, view.OnScissorsPressed);
+			view.OnAutoWinToggled(false);
+			view.OnAutoDrawToggled(true);
+			Round(game, view, view.OnRockPressed);
+			view.OnAutoDrawToggled(false);
+			view.OnAutoLoseToggled(true);
+			Round(game, view, view.OnPaperPressed);
+			var moves = new[] { "Rock", "Paper", "Scissors" };
+			var opponent = GameObject.Find("Model01").transform.Find("animator").GetComponent<Animator>();
+			Assert.Equal(new[] { "Paper", "Rock", "Scissors" }, opponent.TriggerHistory.Where(moves.Contains));
+			Assert.Equal((350, 250), (HP(view, "player"), HP(view, "opponent")));
+			NoErrors(game);
+		}
+
+		[Fact]
+		public void TheAIReviewStepsThroughTheFightableCharactersAndBackGoesToTheMainMenu()
+		{
+			using var game = new GameHarness();
+			var debug = SceneManager.GetSceneByName(SceneIdentifiers.k_mainMenu).GetRootGameObjects().First(root => root.name == nameof(DebugMenuView)).GetComponent<DebugMenuView>();
+			debug.OnReviewAI();
+			game.StepFrames(2);
+			var review = Find<DebugReviewAI>();
+			var navigation = review.transform.Find("navigationItem").GetComponent<NavigationItem>();
+			while (navigation.transform.Find("previousButton").gameObject.activeSelf)
+			{
+				navigation.OnPreviousPressed();
+			}
+			var seen = new List<string>() { Text(review, "nameText") + " " + Text(review, "idText") };
+			while (navigation.transform.Find("nextButton").gameObject.activeSelf)
+			{
+				navigation.OnNextPressed();
+				seen.Add(Text(review, "nameText") + " " + Text(review, "idText"));
+			}
+			Assert.Equal(new[] { "Bea Model01", "Cleo Model02", "Dora Model03", "Eve Model04" }, seen);
+			game.StepFrames(1);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<CharacterView>());
+			review.OnBackRequested();
+			game.StepFrames(2);
+			Assert.Equal(SceneIdentifiers.k_mainMenu, GameHarness.ActiveScene);
+			NoErrors(game);
 		}
 	}
 }
