@@ -79,8 +79,8 @@ namespace JaldaZa.Tests
 		}
 
 		/// <summary>
-		/// One round from Choosing: the move button, Performing (tap, if any, within the tap time), both attack
-		/// sub-states left, Checking; returns the action Checking took.
+		/// One round from Choosing: the move button, Performing (tap, if any, within the tap time), the clips'
+		/// result and damage events, both attack sub-states left, Checking; returns the action Checking took.
 		/// </summary>
 		private static string Round(GameHarness game, FightView view, Action move, Action tap = null)
 		{
@@ -91,6 +91,8 @@ namespace JaldaZa.Tests
 			fsm.Play("Performing");
 			tap?.Invoke();
 			game.StepSeconds(1.1f);
+			Find<ForegroundView>().OnResultEventReceived();
+			GameObject.Find("Model00").GetComponent<CharacterView>().AnimationListener.OnDamageApplied();
 			foreach (var animator in Animators())
 			{
 				animator.Play("Attack.Move");
@@ -480,6 +482,7 @@ namespace JaldaZa.Tests
 			view.OnAutoDrawToggled(false);
 			view.OnAutoLoseToggled(true);
 			Round(game, view, view.OnPaperPressed);
+			Assert.Equal("Bea's sharp style cuts Ava down!", Text(view, "resultText"));
 			var moves = new[] { "Rock", "Paper", "Scissors" };
 			var opponent = GameObject.Find("Model01").transform.Find("animator").GetComponent<Animator>();
 			Assert.Equal(new[] { "Paper", "Rock", "Scissors" }, opponent.TriggerHistory.Where(moves.Contains));
