@@ -46,16 +46,17 @@ namespace JaldaZa.Tests
 			using var game = new GameHarness();
 			Assert.Equal(2, Tokens);
 
-			// Two drops fell due while closed; the third is due within a second.
-			CloseFor(game, 2 * 450 + 449);
+			// Two drops fell due while closed; the third is due within two seconds (the saved time
+			// keeps whole seconds only).
+			CloseFor(game, 2 * 450 + 448);
 			Assert.Equal(4, Tokens);
 			var amount = new GameObject().AddComponent<TextMeshProUGUI>();
 			var timeLeft = new GameObject().AddComponent<TextMeshProUGUI>();
 			CreateEnergyComponent(amount, timeLeft);
 			game.StepFrames(1);
 			Assert.Equal(("0", "00:00:0"), (amount.text, timeLeft.text.Substring(0, 7)));
-			Thread.Sleep(1100);
-			game.StepSeconds(1.2f);
+			Thread.Sleep(2100);
+			game.StepSeconds(2.2f);
 			Assert.Equal((5, "Full"), (Tokens, timeLeft.text));
 
 			// Held at five; spending one restarts the clock.
