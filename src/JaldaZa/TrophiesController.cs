@@ -276,7 +276,8 @@ namespace JaldaZa
 
                         mannequin.SetRevealed();
 
-                        if (m_outfitService.IsNew("Suit", m_currentLeagueIndex, suit) == true)
+                        // New suits are kept per fighter slot: the slot of the league's base league.
+                        if (m_outfitService.IsNew("Suit", m_slotsService.GetSlotIndex(m_leagueService.GetBaseLeague(m_leagueData).m_id), suit) == true)
                         {
                             mannequin.SetNew();
                         }

@@ -25,10 +25,12 @@ namespace JaldaZa.Tests
 		}
 
 		/// <summary>
-		/// With the tutorial done, back to the menu and through one of its buttons.
+		/// With the tutorial done, back to the menu and through one of its buttons. The build has three
+		/// studio frames.
 		/// </summary>
 		internal static T FromMenu<T>(GameHarness game, Action<MainMenuView> press, string scene) where T : SceneFSMView
 		{
+			Resources.SetMissing("Prefabs/StudioFrames/StudioFrame3");
 			GlobalDirector.Service<GameProgressService>().SetTutorialCompleted();
 			GlobalDirector.Service<SceneService>().SwitchToScene(SceneIdentifiers.k_mainMenu);
 			game.StepFrames(2);
@@ -38,12 +40,8 @@ namespace JaldaZa.Tests
 			return Find<T>();
 		}
 
-		/// <summary>
-		/// The build has three studio frames.
-		/// </summary>
 		internal static ToyboxView EnterToybox(GameHarness game)
 		{
-			Resources.SetMissing("Prefabs/StudioFrames/StudioFrame3");
 			var view = FromMenu<ToyboxView>(game, menu => menu.OnToyboxPressed(), SceneIdentifiers.k_toybox);
 			Play(view, "Next", "Intro");
 			Play(view, "Next", "Far");
