@@ -205,5 +205,31 @@ namespace JaldaZa.Tests
 			game.Restart();
 			Assert.Equal(name, GlobalDirector.Service<GameProgressService>().GetCharacter("Model00").m_name);
 		}
+	
+		[Fact]
+		public void VariantsShareTheirBasesUnlockAndRevealComesFromADefeatedOpponent()
+		{
+			using var game = new GameHarness();
+			var outfits = GlobalDirector.Service<OutfitService>();
+			var progress = GlobalDirector.Service<GameProgressService>();
+			var fighter = ToyboxTests.AddFighter("Model00", 0);
+
+			// Hair2 has no Unlock: free. Suit5 is Suit2's colour.
+			Assert.Equal(new[] { true, true, false, false }, new[] { outfits.IsUnlocked("Hair", 2), outfits.IsUnlocked("Hair", 3), outfits.IsUnlocked("Suit", 5), outfits.IsRevealed("Suit", 4) });
+			progress.SetSuitUnlocked(2);
+			Assert.True(outfits.IsUnlocked("Suit", 5));
+
+			progress.SetDefeated(fighter, Opponent("Model04"));
+			Assert.True(outfits.IsRevealed("Suit", 4) && !outfits.IsUnlocked("Suit", 4));
+			Assert.Equal(new[] { "League00", "League01" }, new[] { outfits.GetSuitLeague(2).m_id, outfits.GetSuitLeague(4).m_id });
+
+			bool? paid = null;
+			outfits.RequestUnlock("Suit", 4, result => paid = result);
+			Yes(game, "Unlock");
+			Assert.True(paid);
+			Assert.Equal(5, GlobalDirector.Service<BankService>().GetBalance("premium"));
+			Assert.Contains("Sink premium,5,Outfits,Suit4", AnalyticsStub.s_calls);
+			Assert.True(outfits.IsUnlocked("Suit", 4) && !progress.IsRevealed("Suit", 4));
+		}
 	}
 }

@@ -150,5 +150,37 @@ namespace JaldaZa.Tests
 				Application.logMessageReceived -= log;
 			}
 		}
+	
+		[Fact]
+		public void AStudioHairIsHandedBackToToyboxAndNotSavedOnTheFighter()
+		{
+			using var game = new GameHarness();
+			var fighter = AddFighter("Model00", 0);
+			var view = EnterToybox(game);
+			view.OnHairPressed();
+			game.StepUntil(() => GameHarness.ActiveScene == SceneIdentifiers.k_customise);
+			game.StepFrames(1);
+
+			var customise = Find<CustomiseView>();
+			Play(customise, "Next", "Intro");
+			Play(customise, "StudioHair", "StudioHair");
+			customise.ChangeItem.OnPreviousPressed();
+			Reload(customise, "StudioHair");
+			// Hair1's second colour.
+			customise.OnVariantPressed(1);
+			Reload(customise, "StudioHair");
+			customise.OnConfirmPressed();
+			game.StepUntil(() => GameHarness.ActiveScene == SceneIdentifiers.k_toybox);
+			game.StepFrames(1);
+
+			Assert.Equal(1, fighter.Outfit.m_hairIndex);
+			view = Find<ToyboxView>();
+			Play(view, "Next", "Intro");
+			Play(view, "Next", "Far");
+			view.OnHairPressed();
+			Assert.Equal(3, CustomiseLocalDirector.s_forceHairIndex);
+			// Customise takes its handoff.
+			game.StepUntil(() => CustomiseLocalDirector.s_forceHairIndex < 0);
+		}
 	}
 }
