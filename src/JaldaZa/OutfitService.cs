@@ -104,7 +104,8 @@ namespace JaldaZa
 
         public int GetSuitBoost(int index)
         {
-            return m_outfitLoader.GetItem(OutfitIdentifiers.k_typeSuit, index).m_confidence;
+            // A variant has no data of its own: it takes its base suit's boost.
+            return m_outfitLoader.GetItem(OutfitIdentifiers.k_typeSuit, GetBaseIndex(OutfitIdentifiers.k_typeSuit, index)).m_confidence;
         }
 
         public void RequestUnlock(string type, int index, Action<bool> callback)

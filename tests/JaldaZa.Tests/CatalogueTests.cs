@@ -41,7 +41,7 @@ public class CatalogueTests
         Assert.Equal("League01", league.m_nextLeague);
         Assert.Equal(150, league.m_trainingPoints[TrainingIdentifiers.k_medium]);
         Assert.Equal(0.5f, league.m_tapTime);
-        Assert.Equal(new List<int> { 1, 2 }, league.m_acceptedSuits);
+        Assert.Equal(new List<int> { 1, 2, 5 }, league.m_acceptedSuits);
         Assert.Null(metadata.GetLoader<LeagueData>().GetItem(league.m_nextLeague + "x"));
 
         TrainingData training = metadata.GetLoader<TrainingData>().GetItem("Train03");

@@ -118,6 +118,15 @@ namespace JaldaZa.Tests
 			Assert.Equal(200, bank.GetBalance("credits"));
 			Assert.Contains("Design Outfits,Suit2", AnalyticsStub.s_calls);
 
+			// Suit2's second colour is Suit5, which shares its boost.
+			view.OnSuitPressed();
+			Play(view, "Change", "Change");
+			view.OnVariantPressed(1);
+			Reload(view);
+			view.OnConfirmPressed();
+			Play(view, "Idle", "Idle");
+			Assert.Equal(new[] { 5, hp + 100 }, new[] { fighter.Outfit.m_suitIndex, fighter.m_currentHP });
+
 			// Back to the free Suit1: the boost goes with Suit2.
 			view.OnSuitPressed();
 			Play(view, "Change", "Change");
