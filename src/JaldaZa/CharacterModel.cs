@@ -183,7 +183,7 @@ namespace JaldaZa
 		public float GetTrainingNeededPercentage()
 		{
 			// A max HP of zero gives a float division by zero rather than an exception.
-			return (1f - (float)m_currentHP / m_maxHP);
+			return ((float)GetTrainingNeeded() / m_maxHP);
 		}
 
 		public bool IsDepleted()

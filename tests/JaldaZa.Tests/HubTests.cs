@@ -302,14 +302,17 @@ namespace JaldaZa.Tests
 		public void TheBoostCostsItsShareOfThePriceAndFillsTheConfidence()
 		{
 			using var game = NewGame(true);
+			Hub(game);
+			// At 540 of 600 HP the boost costs ceil(10 × 60 / 600) = 1, not the ceiling of 0.10000002 × 10.
+			Ava.IncreaseCurrentHP(40);
 			CharacterDetailsView view = Hub(game);
-			Assert.Equal("2 gems", Text(view, "m_boostTrainingCost"));
+			Assert.Equal("1 gems", Text(view, "m_boostTrainingCost"));
 
 			view.OnBoostTrainingPressed();
 			Confirm();
 			game.StepSeconds(4.5f);
 
-			Assert.Equal(8, Bank.GetBalance("premium"));
+			Assert.Equal(9, Bank.GetBalance("premium"));
 			Assert.Equal(600, Ava.m_currentHP);
 			Assert.Equal("BoostTrainingMaxed".LocaliseGame(), Text(view, "m_boostTrainingText"));
 			Assert.True(Active(view, "m_fightButton"));
