@@ -40,7 +40,7 @@ namespace JaldaZa.Tests
 		public void TheShopListsTheStoreProductsScrollsToTheFocusAndAPaidPurchaseCreditsAndHidesTheAdFreeOffer()
 		{
 			using var game = new GameHarness();
-			ShopLocalDirector.s_currencyFocus = "credits";
+			ShopLocalDirector.s_currencyFocus = "trainingToken";
 			var view = OpenShop(game);
 			// The scene's scroll list: the rows' holder is the scroll content, laid out by a horizontal group.
 			var holder = Child<RectTransform>(view, "iapHolder");
@@ -52,10 +52,10 @@ namespace JaldaZa.Tests
 			var animator = view.FSMAnimator;
 			animator.Play("Idle");
 			game.StepSeconds(0.6f);
-			Assert.Equal("credits_pack", snapped);
+			Assert.Equal("trainingToken_pack", snapped);
 
 			var rows = holder.GetComponentsInChildren<IAPProductView>();
-			Assert.Equal(new[] { "premium_small", "premium_medium", "premium_large", "credits_pack", "tokens_pack" }, rows.Select(row => row.name));
+			Assert.Equal(new[] { "premium_small", "premium_medium", "premium_large", "credits_pack", "trainingToken_pack" }, rows.Select(row => row.name));
 			Assert.Equal(new[] { "Pocket of Premium", "50 premium", "$0.99", Text("PremiumReward", 50) },
 				new[] { "name", "description", "cost", "reward" }.Select(text => Child<TextMeshProUGUI>(rows[0], text).text));
 			Assert.True(Child<Transform>(view, "adFreeObject").gameObject.activeSelf);
