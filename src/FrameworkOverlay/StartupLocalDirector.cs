@@ -3,8 +3,8 @@ using CoreFramework;
 namespace FrameworkOverlay
 {
 	/// <summary>
-	/// The startup scene's director: signs in, connects with the player's saved data, waits for the
-	/// language (OnLanguageLoaded) and for the player's progress, then calls OnSuccessfullyConnected.
+	/// The startup scene's director: waits for the language (OnLanguageLoaded), then signs in, connects
+	/// with the player's saved data and waits for the player's progress to call OnSuccessfullyConnected.
 	/// </summary>
 	public class StartupLocalDirector : LocalDirector
 	{
@@ -20,20 +20,6 @@ namespace FrameworkOverlay
 
 		protected override void StartInitialisedState()
 		{
-			m_connectionService.CallWhenConnected(OnConnected);
-			m_connectionService.Connect();
-		}
-
-		protected virtual void OnLanguageLoaded()
-		{
-		}
-
-		protected virtual void OnSuccessfullyConnected()
-		{
-		}
-
-		private void OnConnected()
-		{
 			if (m_localisationService.m_loaded)
 			{
 				OnLanguageReady();
@@ -44,10 +30,24 @@ namespace FrameworkOverlay
 			}
 		}
 
+		protected virtual void OnLanguageLoaded()
+		{
+		}
+
+		protected virtual void OnSuccessfullyConnected()
+		{
+		}
+
 		private void OnLanguageReady()
 		{
 			m_localisationService.OnLanguageChanged -= OnLanguageReady;
 			OnLanguageLoaded();
+			m_connectionService.CallWhenConnected(OnConnected);
+			m_connectionService.Connect();
+		}
+
+		private void OnConnected()
+		{
 			// The player's progress is loaded once connected; the game starts only after it is.
 			GlobalDirector.Service<PlayerProgressionService>().CallWhenConnected(OnSuccessfullyConnected);
 		}

@@ -22,10 +22,11 @@ namespace JaldaZa.Tests
 			var popups = GlobalDirector.Service<PopupService>();
 			game.StepUntil(() => popups.CurrentPopupID == PopupIdentifiers.k_popupGameConnecting);
 			var connecting = popups.CurrentPopup;
-			game.RunToMainMenu();
-
+			// Shown while the game connects, the popup already says so.
 			Assert.Equal(GlobalDirector.Service<LocalisationService>().GetFrameworkText("PopupConnecting"), connecting.BodyText);
 			Assert.NotEqual("PopupConnecting", connecting.BodyText);
+			game.RunToMainMenu();
+
 			Assert.True(connecting == null);
 			Assert.Equal(new[] { "CancelAll", "Schedule AppRetention 3.00:00:00" }, NotificationsStub.s_calls);
 			var audio = GlobalDirector.Service<AudioService>();
