@@ -7,8 +7,9 @@ using JaldaZa;
 namespace Example
 {
 	/// <summary>
-	/// The engine's part of the game: its build list of scenes with the root components each holds, and
-	/// the boot (the global director on an object that survives scene loads, then the Startup scene).
+	/// The engine's part of the game: its build list of scenes with the root components each holds, the
+	/// assets it lacks (it holds studio frames 0 to 2), and the boot (the global director on an object
+	/// that survives scene loads, then the Startup scene).
 	/// </summary>
 	public static class GameScenes
 	{
@@ -32,6 +33,7 @@ namespace Example
 			EngineLoop.RegisterScene(SceneIdentifiers.k_customise, typeof(CustomiseLocalDirector));
 			EngineLoop.RegisterScene(SceneIdentifiers.k_rewards, typeof(RewardsLocalDirector));
 			EngineLoop.RegisterScene(SceneIdentifiers.k_reviewAI, typeof(DebugReviewAI));
+			Resources.SetMissing("Prefabs/StudioFrames/StudioFrame3");
 		}
 
 		public static GameGlobalDirector Boot()

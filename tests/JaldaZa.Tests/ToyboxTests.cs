@@ -25,12 +25,10 @@ namespace JaldaZa.Tests
 		}
 
 		/// <summary>
-		/// With the tutorial done, back to the menu and through one of its buttons. The build has three
-		/// studio frames.
+		/// With the tutorial done, back to the menu and through one of its buttons.
 		/// </summary>
 		internal static T FromMenu<T>(GameHarness game, Action<MainMenuView> press, string scene) where T : SceneFSMView
 		{
-			Resources.SetMissing("Prefabs/StudioFrames/StudioFrame3");
 			GlobalDirector.Service<GameProgressService>().SetTutorialCompleted();
 			GlobalDirector.Service<SceneService>().SwitchToScene(SceneIdentifiers.k_mainMenu);
 			game.StepFrames(2);
