@@ -104,8 +104,7 @@ namespace JaldaZa
 
         public int GetSuitBoost(int index)
         {
-            // A variant has no data of its own: it takes its base suit's boost.
-            return m_outfitLoader.GetItem(OutfitIdentifiers.k_typeSuit, GetBaseIndex(OutfitIdentifiers.k_typeSuit, index)).m_confidence;
+            return m_outfitLoader.GetItem(OutfitIdentifiers.k_typeSuit, index).m_confidence;
         }
 
         public void RequestUnlock(string type, int index, Action<bool> callback)

@@ -41,7 +41,7 @@ public class CatalogueTests
         Assert.Equal("League01", league.m_nextLeague);
         Assert.Equal(150, league.m_trainingPoints[TrainingIdentifiers.k_medium]);
         Assert.Equal(0.5f, league.m_tapTime);
-        Assert.Equal(new List<int> { 1, 2, 5 }, league.m_acceptedSuits);
+        Assert.Equal(new List<int> { 1, 2 }, league.m_acceptedSuits);
         Assert.Null(metadata.GetLoader<LeagueData>().GetItem(league.m_nextLeague + "x"));
 
         TrainingData training = metadata.GetLoader<TrainingData>().GetItem("Train03");
@@ -51,7 +51,7 @@ public class CatalogueTests
 
         var outfits = (OutfitDataLoader)metadata.GetLoader<OutfitData>();
         OutfitData suit = outfits.GetItem(OutfitIdentifiers.k_typeSuit, 2);
-        Assert.Equal(new List<int> { 2, 5 }, suit.m_variants);
+        Assert.Equal(new List<int> { 1, 3 }, outfits.GetItem("Hair", 1).m_variants);
         Assert.False(suit.m_unlockData.IsFree());
         Assert.Equal(300, suit.m_unlockData.m_amount);
         Assert.Equal(2, outfits.GetItem("Hair", 1).m_colours.Count);

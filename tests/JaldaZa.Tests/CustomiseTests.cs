@@ -118,15 +118,6 @@ namespace JaldaZa.Tests
 			Assert.Equal(200, bank.GetBalance("credits"));
 			Assert.Contains("Design Outfits,Suit2", AnalyticsStub.s_calls);
 
-			// Suit2's second colour is Suit5, which shares its boost.
-			view.OnSuitPressed();
-			Play(view, "Change", "Change");
-			view.OnVariantPressed(1);
-			Reload(view);
-			view.OnConfirmPressed();
-			Play(view, "Idle", "Idle");
-			Assert.Equal(new[] { 5, hp + 100 }, new[] { fighter.Outfit.m_suitIndex, fighter.m_currentHP });
-
 			// Back to the free Suit1: the boost goes with Suit2.
 			view.OnSuitPressed();
 			Play(view, "Change", "Change");
@@ -223,10 +214,8 @@ namespace JaldaZa.Tests
 			var progress = GlobalDirector.Service<GameProgressService>();
 			var fighter = ToyboxTests.AddFighter("Model00", 0);
 
-			// Hair2 has no Unlock: free. Suit5 is Suit2's colour.
-			Assert.Equal(new[] { true, true, false, false }, new[] { outfits.IsUnlocked("Hair", 2), outfits.IsUnlocked("Hair", 3), outfits.IsUnlocked("Suit", 5), outfits.IsRevealed("Suit", 4) });
-			progress.SetSuitUnlocked(2);
-			Assert.True(outfits.IsUnlocked("Suit", 5));
+			// Hair2 has no Unlock: free. Hair3 is the free Hair1's colour.
+			Assert.Equal(new[] { true, true, false }, new[] { outfits.IsUnlocked("Hair", 2), outfits.IsUnlocked("Hair", 3), outfits.IsRevealed("Suit", 4) });
 
 			progress.SetDefeated(fighter, Opponent("Model04"));
 			Assert.True(outfits.IsRevealed("Suit", 4) && !outfits.IsUnlocked("Suit", 4));
