@@ -211,13 +211,13 @@ namespace JaldaZa
                 float childRatio = 0;
                 if (m_verticalSnap)
                 {
-                    // Negative on the vertical axis, so the accumulated position counts down from
-                    // zero as children are walked top to bottom.
-                    childRatio = -(child.rect.height / totalHeight);
+                    // Counts up from the top child, as StartSnappingToIndex does; the vertical
+                    // normalized position runs from 1 at the top, so it is measured flipped.
+                    childRatio = child.rect.height / totalHeight;
                     // The accumulated positions leave out spacing, unlike StartSnappingToIndex.
                     // For example, three 100-wide children in a 200-wide scroll range sit at 0,
                     // 0.5 and 1.0.
-                    distance = Mathf.Abs(m_scrollRect.normalizedPosition.y - currentPosition);
+                    distance = Mathf.Abs((1f - m_scrollRect.normalizedPosition.y) - currentPosition);
                 }
                 else
                 {
