@@ -56,7 +56,8 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite { get; set; }
+		Sprite m_sprite;
+		public Sprite sprite { get { return m_sprite; } set { m_sprite = value; if (value != null) size = value.rect.size / value.pixelsPerUnit; } }
 		public Color color { get; set; } = Color.white;
 		public Vector2 size { get; set; } = Vector2.one;
 	}
