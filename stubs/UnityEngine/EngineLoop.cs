@@ -36,7 +36,6 @@ namespace UnityEngine
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<SceneOp> s_sceneOps = new List<SceneOp>();
 		static readonly Dictionary<string, Type[]> s_registry = new Dictionary<string, Type[]>();
-		static readonly List<string> s_buildList = new List<string>();
 		internal static readonly List<SceneData> s_scenes = new List<SceneData>();
 		internal static SceneData s_active;
 		static SceneData s_loading;
@@ -56,7 +55,6 @@ namespace UnityEngine
 		/// <summary>Adds a scene to the build list: its name and the root components it holds.</summary>
 		public static void RegisterScene(string sceneName, params Type[] rootComponents)
 		{
-			if (!s_registry.ContainsKey(sceneName)) s_buildList.Add(sceneName);
 			s_registry[sceneName] = rootComponents;
 		}
 
@@ -93,7 +91,7 @@ namespace UnityEngine
 				if (go.transform.m_parent == null)
 					DestroyNow(go);
 			s_objects.Clear(); s_behaviours.Clear(); s_animators.Clear(); s_pendingStart.Clear(); s_pendingDestroy.Clear();
-			s_coroutines.Clear(); s_sceneOps.Clear(); s_registry.Clear(); s_buildList.Clear(); s_scenes.Clear();
+			s_coroutines.Clear(); s_sceneOps.Clear(); s_registry.Clear(); s_scenes.Clear();
 			s_loading = null;
 			NewScenes();
 			Time.Reset();
@@ -392,8 +390,6 @@ namespace UnityEngine
 		#endregion
 
 		#region Scenes
-		internal static int BuildIndex(string name) { return s_buildList.IndexOf(name); }
-
 		internal static AsyncOperation QueueScene(string name, LoadSceneMode mode, bool unload)
 		{
 			var op = new AsyncOperation();
@@ -429,7 +425,6 @@ namespace UnityEngine
 				foreach (SceneData old in s_scenes.ToArray()) Unload(old);
 			var sd = new SceneData(name);
 			s_scenes.Add(sd);
-			Scene previous = new Scene(s_active);
 			if (mode == LoadSceneMode.Single || s_active == null || !s_active.loaded) s_active = sd;
 			var created = new List<GameObject>();
 			s_loading = sd;
@@ -445,7 +440,6 @@ namespace UnityEngine
 			}
 			finally { s_suspend--; s_loading = null; }
 			foreach (GameObject go in created) Refresh(go, true);
-			if (s_active == sd) SceneManager.RaiseActiveChanged(previous, new Scene(sd));
 			SceneManager.RaiseLoaded(new Scene(sd), mode);
 		}
 
@@ -457,7 +451,6 @@ namespace UnityEngine
 					DestroyNow(go);
 			sd.loaded = false;
 			if (s_active == sd) s_active = s_scenes.Count > 0 ? s_scenes[s_scenes.Count - 1] : null;
-			SceneManager.RaiseUnloaded(new Scene(sd));
 		}
 
 		internal static List<GameObject> Roots(SceneData sd)

@@ -2,7 +2,6 @@
 // prefab from Resources) hands out a blank component of whatever type GetComponent asks for.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -36,7 +35,6 @@ namespace UnityEngine
 		public Transform transform { get { return (Transform)m_components[0]; } }
 		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy { get { return !m_asset && !m_destroyed && m_activeSelf && (transform.m_parent == null || transform.m_parent.gameObject.activeInHierarchy); } }
-		public Scene scene { get { return new Scene(transform.root.gameObject.m_scene); } }
 
 		public void SetActive(bool value)
 		{

@@ -14,10 +14,7 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return m_data?.name; } }
 		public bool isLoaded { get { return m_data != null && m_data.loaded; } }
-		public int buildIndex { get { return m_data == null ? -1 : EngineLoop.BuildIndex(m_data.name); } }
 		public int handle { get { return m_data?.GetHashCode() ?? 0; } }
-		public bool IsValid() { return m_data != null; }
-		public int rootCount { get { return m_data == null ? 0 : EngineLoop.Roots(m_data).Count; } }
 		public GameObject[] GetRootGameObjects() { return m_data == null ? new GameObject[0] : EngineLoop.Roots(m_data).ToArray(); }
 
 		public static bool operator ==(Scene a, Scene b) { return ReferenceEquals(a.m_data, b.m_data); }
@@ -29,33 +26,22 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
-		public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-		public static int sceneCount { get { return EngineLoop.s_scenes.Count; } }
 		public static Scene GetActiveScene() { return new Scene(EngineLoop.s_active); }
-		public static Scene GetSceneAt(int index) { return new Scene(EngineLoop.s_scenes[index]); }
 		public static Scene GetSceneByName(string name) { return new Scene(EngineLoop.s_scenes.Find(s => s.name == name)); }
 
 		public static bool SetActiveScene(Scene scene)
 		{
 			if (!scene.isLoaded) return false;
-			Scene previous = GetActiveScene();
 			EngineLoop.s_active = scene.m_data;
-			RaiseActiveChanged(previous, scene);
 			return true;
 		}
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineLoop.QueueScene(sceneName, mode, false); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return EngineLoop.QueueScene(sceneName, mode, false); }
 		public static AsyncOperation UnloadSceneAsync(string sceneName) { return EngineLoop.QueueScene(sceneName, LoadSceneMode.Single, true); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
 		internal static void RaiseLoaded(Scene s, LoadSceneMode mode) { sceneLoaded?.Invoke(s, mode); }
-		internal static void RaiseUnloaded(Scene s) { sceneUnloaded?.Invoke(s); }
-		internal static void RaiseActiveChanged(Scene a, Scene b) { activeSceneChanged?.Invoke(a, b); }
-		internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
+		internal static void ClearEvents() { sceneLoaded = null; }
 	}
 }
