@@ -468,7 +468,7 @@ namespace UnityEngine
 				Debug.LogErrorFormat("Coroutine couldn't be started because the the game object '{0}' is inactive!", owner.name);
 				return null;
 			}
-			var c = new Coroutine { m_owner = owner, m_root = routine };
+			var c = new Coroutine { m_owner = owner };
 			c.m_stack.Push(routine);
 			s_coroutines.Add(c);
 			Advance(c);
@@ -476,12 +476,6 @@ namespace UnityEngine
 		}
 
 		internal static void StopCoroutine(Coroutine c) { if (c != null) Finish(c); }
-
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in s_coroutines.ToArray())
-				if (c.m_owner == owner && c.m_root == routine) Finish(c);
-		}
 
 		internal static void StopAllCoroutines(MonoBehaviour owner)
 		{
@@ -516,7 +510,6 @@ namespace UnityEngine
 				switch (y)
 				{
 					case WaitForSeconds w: c.m_until = Time.time + w.m_Seconds; return;
-					case WaitForSecondsRealtime r: c.m_until = Time.realtimeSinceStartup + r.waitTime; return;
 					case YieldInstruction _: return;
 					case IEnumerator e: c.m_stack.Push(e); continue;
 					default: return;
@@ -534,7 +527,6 @@ namespace UnityEngine
 				if (c.m_wait is WaitForEndOfFrame) ready = endOfFrame;
 				else if (endOfFrame || c.m_frame >= Time.frameCount) ready = false;
 				else if (c.m_wait is WaitForSeconds) ready = Time.time >= c.m_until;
-				else if (c.m_wait is WaitForSecondsRealtime) ready = Time.realtimeSinceStartup >= c.m_until;
 				else if (c.m_wait is Coroutine other) ready = other.m_done;
 				else if (c.m_wait is AsyncOperation op) ready = op.isDone;
 				else ready = true;

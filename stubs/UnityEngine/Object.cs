@@ -87,8 +87,6 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine); }
 		public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutine(routine); }
-		public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutine(this, routine); }
-		public void StopAllCoroutines() { EngineLoop.StopAllCoroutines(this); }
 	}
 
 	public class ScriptableObject : Object

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return s_timeScale; } set { s_timeScale = Math.Max(0f, value); } }
 
@@ -24,13 +23,12 @@ namespace UnityEngine
 			deltaTime = dt * s_timeScale;
 			time += deltaTime;
 			unscaledTime += dt;
-			realtimeSinceStartup += dt;
 		}
 
 		internal static void Reset()
 		{
 			s_timeScale = 1f;
-			deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = 0f;
+			deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
 			frameCount = 0;
 		}
 	}
