@@ -11,13 +11,8 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
-		public float fieldOfView { get; set; } = 60f;
-		public Color backgroundColor { get; set; } = Color.black;
-		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
-		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
 		/// <summary>The first active camera; a placeholder orthographic camera when there is none.</summary>
 		public static Camera main
@@ -34,24 +29,18 @@ namespace UnityEngine
 	public class Canvas : Behaviour
 	{
 		public float scaleFactor { get; set; } = 1f;
-		public int sortingOrder { get; set; }
 	}
 
 	public class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 
 	public class Renderer : Component
 	{
 		Material m_material;
-		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 		public Material material { get { return m_material ?? (m_material = new Material(Shader.Find("Standard"))); } set { m_material = value; } }
-		public Material sharedMaterial { get { return material; } set { m_material = value; } }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -96,31 +85,22 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Dictionary<int, float> m_floats = new Dictionary<int, float>();
-		Dictionary<int, Texture> m_textures = new Dictionary<int, Texture>();
 
 		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
-		public Material(Material source) : this(source.shader) { m_floats = new Dictionary<int, float>(source.m_floats); m_textures = new Dictionary<int, Texture>(source.m_textures); }
 
 		internal override void ResetClone()
 		{
 			base.ResetClone();
 			m_floats = new Dictionary<int, float>(m_floats);
-			m_textures = new Dictionary<int, Texture>(m_textures);
 		}
 
 		public Shader shader { get; set; }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
 		public void SetFloat(int nameID, float value) { m_floats[nameID] = value; }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public float GetFloat(int nameID) { return m_floats.TryGetValue(nameID, out float v) ? v : 0f; }
-		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-		public void SetTexture(int nameID, Texture value) { m_textures[nameID] = value; }
-		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-		public Texture GetTexture(int nameID) { return m_textures.TryGetValue(nameID, out Texture t) ? t : null; }
+		public void SetTexture(string name, Texture value) {}
 	}
 
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -144,7 +124,6 @@ namespace UnityEngine
 		internal Color[] Pixels { get { return m_pixels ?? (m_pixels = new Color[width * height]); } }
 
 		public Color GetPixel(int x, int y) { return Pixels[y * width + x]; }
-		public void SetPixel(int x, int y, Color color) { Pixels[y * width + x] = color; }
 
 		/// <summary>Reads a blank (opaque black) screen into the texture at (destX, destY).</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -233,23 +212,18 @@ namespace UnityEngine
 		}
 	}
 
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Acceleration = 5 }
 
 	public class Rigidbody : Component
 	{
 		Vector3 m_angularVelocity;
-		public Vector3 velocity { get; set; }
-		public float mass { get; set; } = 1f;
 		public float maxAngularVelocity { get; set; } = 7f;
 		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = Vector3.ClampMagnitude(value, maxAngularVelocity); } }
 
-		/// <summary>Torque in local axes; Force/Acceleration scale by Time.deltaTime, Impulse/VelocityChange apply at once (unit inertia).</summary>
-		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+		/// <summary>Torque in local axes, applied as an acceleration (scaled by Time.deltaTime).</summary>
+		public void AddRelativeTorque(Vector3 torque, ForceMode mode)
 		{
-			Vector3 w = transform.TransformDirection(torque);
-			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) w = w * Time.deltaTime;
-			if (mode == ForceMode.Force || mode == ForceMode.Impulse) w = w / mass;
-			angularVelocity = m_angularVelocity + w;
+			angularVelocity = m_angularVelocity + transform.TransformDirection(torque) * Time.deltaTime;
 		}
 	}
 
@@ -268,7 +242,6 @@ namespace UnityEngine
 		public int samples { get; private set; }
 		public int channels { get; private set; }
 		public int frequency { get; private set; }
-		public float length { get { return frequency == 0 ? 0f : (float)samples / frequency; } }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
@@ -306,16 +279,11 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public int timeSamples { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; timeSamples = 0; }
-		public void Pause() { isPlaying = false; }
-		public void UnPause() { isPlaying = clip != null; }
 		public void PlayOneShot(AudioClip clip) {}
-		public void PlayOneShot(AudioClip clip, float volumeScale) {}
 	}
 }
 
@@ -324,6 +292,5 @@ namespace UnityEngine.Rendering
 	public class SortingGroup : Behaviour
 	{
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 	}
 }
