@@ -16,16 +16,10 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		internal readonly List<Delegate> m_calls = new List<Delegate>();
-		public void RemoveAllListeners() { m_calls.Clear(); }
 	}
 
 	[Serializable]
-	public class UnityEvent : UnityEventBase
-	{
-		public void AddListener(UnityAction call) { m_calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_calls.Remove(call); }
-		public void Invoke() { foreach (Delegate d in m_calls.ToArray()) ((UnityAction)d)(); }
-	}
+	public class UnityEvent : UnityEventBase {}
 
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
@@ -41,10 +35,7 @@ namespace UnityEngine.EventSystems
 	[RequireComponent(typeof(RectTransform))]
 	public class UIBehaviour : MonoBehaviour {}
 
-	public class EventSystem : UIBehaviour
-	{
-		public static EventSystem current { get; set; }
-	}
+	public class EventSystem : UIBehaviour {}
 
 	public class BaseEventData
 	{
@@ -56,7 +47,6 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) {}
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 	}
 
 	public interface IEventSystemHandler {}
@@ -79,7 +69,6 @@ namespace UnityEngine.UI
 	public class Button : Selectable
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent {}
-		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 	}
 
 	public class Toggle : Selectable
@@ -99,7 +88,6 @@ namespace UnityEngine.UI
 	public class Graphic : UIBehaviour
 	{
 		public virtual Color color { get; set; } = Color.white;
-		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
@@ -109,7 +97,6 @@ namespace UnityEngine.UI
 	{
 		public Sprite sprite { get; set; }
 		public float fillAmount { get; set; } = 1f;
-		public bool preserveAspect { get; set; }
 	}
 
 	public class ScrollRect : UIBehaviour
@@ -122,8 +109,6 @@ namespace UnityEngine.UI
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
 		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
 		public Vector2 velocity { get; set; }
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
@@ -141,7 +126,6 @@ namespace UnityEngine.UI
 
 		public float horizontalNormalizedPosition { get { return m_normalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_normalizedPosition.y); } }
 		public float verticalNormalizedPosition { get { return m_normalizedPosition.y; } set { normalizedPosition = new Vector2(m_normalizedPosition.x, value); } }
-		public void StopMovement() { velocity = Vector2.zero; }
 	}
 
 	/// <summary>No layout pass: CalculateLayoutInput* run only when called.</summary>
@@ -152,8 +136,6 @@ namespace UnityEngine.UI
 		protected void SetDirty() {}
 		public virtual void CalculateLayoutInputHorizontal() {}
 		public virtual void CalculateLayoutInputVertical() {}
-		public virtual void SetLayoutHorizontal() {}
-		public virtual void SetLayoutVertical() {}
 	}
 
 	public class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -166,7 +148,6 @@ namespace UnityEngine.UI
 
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
 		public Vector2 spacing { get; set; }
 	}
 
@@ -178,9 +159,6 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Assertions
 {
-	public static class Assert
-	{
-		public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogError("Assertion failed. " + message); }
-		public static void IsNotNull(object value, string message = null) { IsTrue(value != null, message); }
-	}
+	// No members: src only has the using, and a namespace needs a type to exist in the assembly.
+	public static class Assert {}
 }
