@@ -9,7 +9,6 @@ namespace TMPro
 	{
 		string m_text = "";
 		public virtual string text { get { return m_text; } set { m_text = value; } }
-		public void SetText(string value) { text = value; }
 	}
 
 	public class TextMeshProUGUI : TMP_Text {}
@@ -17,12 +16,9 @@ namespace TMPro
 	public class TMP_InputField : Selectable
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> {}
-		[Serializable] public class SubmitEvent : UnityEvent<string> {}
 
 		string m_text = "";
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-		public int characterLimit { get; set; }
 
 		/// <summary>A change fires onValueChanged.</summary>
 		public string text

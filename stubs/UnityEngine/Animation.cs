@@ -22,10 +22,7 @@ namespace UnityEngine
 		internal int m_hash;
 		internal float m_normalizedTime;
 		public int shortNameHash { get { return m_hash; } }
-		public int fullPathHash { get { return m_hash; } }
 		public float normalizedTime { get { return m_normalizedTime; } }
-		public float length { get { return 0f; } }
-		public bool IsName(string name) { return Animator.StringToHash(name) == m_hash; }
 	}
 
 	public abstract class StateMachineBehaviour : ScriptableObject
@@ -43,7 +40,6 @@ namespace UnityEngine
 
 		Dictionary<string, bool> m_bools = new Dictionary<string, bool>();
 		Dictionary<string, int> m_ints = new Dictionary<string, int>();
-		Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		HashSet<string> m_triggers = new HashSet<string>();
 		List<StateMachineBehaviour> m_behaviours = new List<StateMachineBehaviour>();
 		AnimatorStateInfo m_state;
@@ -51,7 +47,7 @@ namespace UnityEngine
 		internal override void ResetClone()
 		{
 			base.ResetClone();
-			m_bools = new Dictionary<string, bool>(); m_ints = new Dictionary<string, int>(); m_floats = new Dictionary<string, float>();
+			m_bools = new Dictionary<string, bool>(); m_ints = new Dictionary<string, int>();
 			m_triggers = new HashSet<string>(); m_behaviours = new List<StateMachineBehaviour>();
 			TriggerHistory = new List<string>();
 			m_state = default(AnimatorStateInfo);
@@ -81,8 +77,6 @@ namespace UnityEngine
 		public bool GetBool(string name) { return m_bools.TryGetValue(name, out bool v) && v; }
 		public void SetInteger(string name, int value) { m_ints[name] = value; }
 		public int GetInteger(string name) { return m_ints.TryGetValue(name, out int v) ? v : 0; }
-		public void SetFloat(string name, float value) { m_floats[name] = value; }
-		public float GetFloat(string name) { return m_floats.TryGetValue(name, out float v) ? v : 0f; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return m_state; }
 
@@ -104,10 +98,7 @@ namespace UnityEngine
 		}
 
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 		public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
-		public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-		public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
 
 		/// <summary>Enters the state at once (hash 0 = the current state, which only moves its normalizedTime).</summary>
 		public void Play(int stateNameHash, int layer, float normalizedTime)

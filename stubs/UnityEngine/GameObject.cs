@@ -53,9 +53,8 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && Find(req) == null)
-						AddComponent(req);
+				if (rc.m_Type0 != null && Find(rc.m_Type0) == null)
+					AddComponent(rc.m_Type0);
 			if (typeof(Transform).IsAssignableFrom(type))
 			{
 				if (type == typeof(RectTransform) && !(transform is RectTransform))
@@ -134,14 +133,6 @@ namespace UnityEngine
 					list.Add(t);
 			foreach (Transform child in go.transform.m_children)
 				Collect(child.gameObject, includeInactive, list);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.m_parent)
-				if (t.gameObject.Find(typeof(T)) is T found)
-					return found;
-			return default(T);
 		}
 	}
 }

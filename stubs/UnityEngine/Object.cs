@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { DontSave = 52 }
 
 	public class Object
 	{
@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
 		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_id; }
 
 		internal Object CloneRaw() { return (Object)MemberwiseClone(); }
 		internal virtual void ResetClone() { m_id = ++s_nextId; m_destroyed = false; }
@@ -30,20 +29,11 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object obj) { if (obj is not null) EngineLoop.QueueDestroy(obj); }
-		public static void DestroyImmediate(Object obj) { if (obj is not null) EngineLoop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { EngineLoop.DontDestroyOnLoad(target); }
 
-		public static Object Instantiate(Object original) { return EngineLoop.Clone(original, null, true); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)EngineLoop.Clone(original, null, true); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineLoop.Clone(original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)EngineLoop.Clone(original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			T clone = Instantiate(original);
-			Transform t = clone is GameObject g ? g.transform : (clone as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return clone;
-		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object { return EngineLoop.FindAll<T>().ToArray(); }
 		public static T FindObjectOfType<T>() where T : Object { var all = EngineLoop.FindAll<T>(); return all.Count > 0 ? all[0] : null; }
@@ -61,13 +51,9 @@ namespace UnityEngine
 		public override string name { get { return m_gameObject?.name; } set { m_gameObject.name = value; } }
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
 	}
 
 	public class Behaviour : Component

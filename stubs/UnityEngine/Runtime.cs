@@ -34,8 +34,6 @@ namespace UnityEngine
 	}
 
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-	public enum SystemLanguage { English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Portuguese = 28, Spanish = 34, Unknown = 42 }
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
@@ -46,11 +44,6 @@ namespace UnityEngine
 		public static string LastOpenedURL { get; set; }
 
 		public static string version { get { return "1.0"; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string persistentDataPath { get { return DataFolder("persistent"); } }
 		public static string temporaryCachePath { get { return DataFolder("cache"); } }
 
@@ -69,8 +62,6 @@ namespace UnityEngine
 			Debug.Log("Application.OpenURL: " + url);
 		}
 
-		public static void Quit() { Debug.Log("Application.Quit"); }
-
 		internal static void Log(LogType type, string message)
 		{
 			(type == LogType.Log ? Console.Out : Console.Error).WriteLine(type == LogType.Log ? message : type + ": " + message);
@@ -80,67 +71,52 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Application.Log(LogType.Log, Str(message)); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Application.Log(LogType.Warning, Str(message)); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
 		public static void LogError(object message) { Application.Log(LogType.Error, Str(message)); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Application.Log(LogType.Exception, exception.ToString()); }
 		static string Str(object o) { return o == null ? "Null" : o.ToString(); }
 	}
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Mouse0 = 323
-	}
+	public enum KeyCode { Escape = 27, UpArrow = 273, DownArrow = 274 }
 
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
-		static HashSet<KeyCode> s_down = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
-		static HashSet<KeyCode> s_nextDown = new HashSet<KeyCode>(), s_nextUp = new HashSet<KeyCode>();
+		static HashSet<KeyCode> s_down = new HashSet<KeyCode>(), s_nextDown = new HashSet<KeyCode>();
 
-		/// <summary>Host/test input: holds or releases a key; GetKeyDown/Up report the change on the next frame.</summary>
+		/// <summary>Host/test input: holds or releases a key; GetKeyDown reports the press on the next frame.</summary>
 		public static void SetKey(KeyCode key, bool held)
 		{
 			if (held && s_held.Add(key)) s_nextDown.Add(key);
-			if (!held && s_held.Remove(key)) s_nextUp.Add(key);
+			if (!held) s_held.Remove(key);
 		}
 
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
 
 		internal static void BeginFrame()
 		{
-			s_down = s_nextDown; s_up = s_nextUp;
-			s_nextDown = new HashSet<KeyCode>(); s_nextUp = new HashSet<KeyCode>();
+			s_down = s_nextDown;
+			s_nextDown = new HashSet<KeyCode>();
 		}
 
-		internal static void Reset() { s_held.Clear(); s_down.Clear(); s_up.Clear(); s_nextDown.Clear(); s_nextUp.Clear(); }
+		internal static void Reset() { s_held.Clear(); s_down.Clear(); s_nextDown.Clear(); }
 	}
 
 	public static class Screen
 	{
 		public static int width { get { return 1080; } }
 		public static int height { get { return 1920; } }
-		public static float dpi { get { return 326f; } }
 	}
 
 	public class TextAsset : Object
 	{
 		readonly byte[] m_bytes;
-		public TextAsset() : this("") {}
-		public TextAsset(string text) { m_bytes = System.Text.Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 		public string text { get { return System.Text.Encoding.UTF8.GetString(m_bytes); } }
-		public byte[] bytes { get { return m_bytes; } }
 		public override string ToString() { return text; }
 	}
 
@@ -151,7 +127,6 @@ namespace UnityEngine
 		static readonly HashSet<string> s_missing = new HashSet<string>();
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
 		public static Object Load(string path, Type systemTypeInstance)
@@ -227,17 +202,14 @@ namespace UnityEngine
 	public abstract class PropertyAttribute : Attribute {}
 	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
 	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() : this(8f) {} public SpaceAttribute(float height) { this.height = height; } }
-	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
 	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
 	public sealed class ExecuteInEditMode : Attribute {}
-	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) {} public AddComponentMenu(string menuName, int order) {} }
+	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName, int order) {} }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 }
