@@ -1,7 +1,6 @@
 // Small working replacement for DOTween (DG.Tweening) for this project: creates tweens and
 // sequences, advances every playing tween once per frame from the engine's frame tick (scaled
-// time, or unscaled time for SetUpdate(true)) and kills them all on EngineLoop.Reset. A tween
-// starts on the first tick after it is made.
+// time) and kills them all on EngineLoop.Reset. A tween starts on the first tick after it is made.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -79,7 +78,7 @@ namespace DG.Tweening
 					// that tween stops.
 					try
 					{
-						tween.Update(tween.m_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
+						tween.Update(Time.deltaTime);
 					}
 					catch (System.Exception e)
 					{

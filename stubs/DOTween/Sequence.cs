@@ -15,7 +15,6 @@ namespace DG.Tweening
 		}
 
 		private readonly List<Item> m_items = new List<Item>();
-		internal float m_lastInsertPosition = 0f;
 
 		internal Sequence() : base(0f)
 		{
@@ -27,7 +26,6 @@ namespace DG.Tweening
 			tween.m_isPlaying = false;
 			m_items.Add(new Item { m_position = atPosition, m_tween = tween });
 			m_duration = System.Math.Max(m_duration, atPosition + tween.FullDuration);
-			m_lastInsertPosition = atPosition;
 		}
 
 		internal void InsertCallback(float atPosition, TweenCallback callback)

@@ -19,9 +19,7 @@ namespace DG.Tweening
 		internal int m_loops = 1;
 		internal LoopType m_loopType = LoopType.Restart;
 		internal Ease m_ease = Ease.OutQuad;
-		internal bool m_isIndependentUpdate = false;
 		internal TweenCallback m_onComplete = null;
-		internal TweenCallback m_onUpdate = null;
 		internal Sequence m_sequenceParent = null;
 		internal bool m_isPlaying = true;
 		internal bool m_isComplete = false;
@@ -104,10 +102,6 @@ namespace DG.Tweening
 			if (m_isKilled)
 			{
 				return;
-			}
-			if (m_onUpdate != null)
-			{
-				m_onUpdate();
 			}
 
 			if (m_loops >= 0 && m_completedLoops >= m_loops)

@@ -28,22 +28,9 @@ namespace DG.Tweening
 			t.m_isPlaying = false;
 		}
 
-		public static void Complete(this Tween t)
-		{
-			if (t != null)
-			{
-				t.DoComplete();
-			}
-		}
-
 		public static bool IsActive(this Tween t)
 		{
 			return t != null && t.IsActiveInternal;
-		}
-
-		public static bool IsPlaying(this Tween t)
-		{
-			return t != null && t.IsActiveInternal && t.m_isPlaying;
 		}
 	}
 }

@@ -30,22 +30,9 @@ namespace DG.Tweening
 			return t;
 		}
 
-		/// <summary>True runs the tween on unscaled time.</summary>
-		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween
-		{
-			t.m_isIndependentUpdate = isIndependentUpdate;
-			return t;
-		}
-
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
 		{
 			t.m_onComplete = action;
-			return t;
-		}
-
-		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-		{
-			t.m_onUpdate = action;
 			return t;
 		}
 
@@ -53,13 +40,6 @@ namespace DG.Tweening
 		public static Sequence Append(this Sequence s, Tween t)
 		{
 			s.InsertTween(s.m_duration, t);
-			return s;
-		}
-
-		/// <summary>Adds the tween at the start time of the last tween added.</summary>
-		public static Sequence Join(this Sequence s, Tween t)
-		{
-			s.InsertTween(s.m_lastInsertPosition, t);
 			return s;
 		}
 
