@@ -198,7 +198,6 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute {}
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute {}
 	public abstract class PropertyAttribute : Attribute {}
 	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
 	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() : this(8f) {} public SpaceAttribute(float height) { this.height = height; } }

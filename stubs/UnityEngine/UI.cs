@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
@@ -17,9 +16,6 @@ namespace UnityEngine.Events
 	{
 		internal readonly List<Delegate> m_calls = new List<Delegate>();
 	}
-
-	[Serializable]
-	public class UnityEvent : UnityEventBase {}
 
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
@@ -53,7 +49,6 @@ namespace UnityEngine.EventSystems
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 }
@@ -66,10 +61,7 @@ namespace UnityEngine.UI
 		public virtual void Select() {}
 	}
 
-	public class Button : Selectable
-	{
-		[Serializable] public class ButtonClickedEvent : UnityEvent {}
-	}
+	public class Button : Selectable {}
 
 	public class Toggle : Selectable
 	{
