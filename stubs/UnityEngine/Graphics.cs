@@ -56,11 +56,10 @@ namespace UnityEngine
 		public Rect rect { get; private set; }
 		public float pixelsPerUnit { get; private set; }
 		public Texture2D texture { get; private set; }
-		public Vector2 pivot { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
 		{
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+			return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
 		}
 	}
 
@@ -86,7 +85,7 @@ namespace UnityEngine
 	{
 		Dictionary<int, float> m_floats = new Dictionary<int, float>();
 
-		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+		public Material(Shader shader) { name = shader?.name ?? ""; }
 
 		internal override void ResetClone()
 		{
@@ -94,7 +93,6 @@ namespace UnityEngine
 			m_floats = new Dictionary<int, float>(m_floats);
 		}
 
-		public Shader shader { get; set; }
 		public void SetFloat(int nameID, float value) { m_floats[nameID] = value; }
 		public float GetFloat(int nameID) { return m_floats.TryGetValue(nameID, out float v) ? v : 0f; }
 		public void SetTexture(string name, Texture value) {}
@@ -241,11 +239,10 @@ namespace UnityEngine
 	{
 		public int samples { get; private set; }
 		public int channels { get; private set; }
-		public int frequency { get; private set; }
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels };
 		}
 
 		private float[] m_data = new float[0];

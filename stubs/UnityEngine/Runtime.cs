@@ -199,9 +199,9 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute {}
 	public abstract class PropertyAttribute : Attribute {}
-	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() : this(8f) {} public SpaceAttribute(float height) { this.height = height; } }
-	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) {} }
+	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() {} }
+	public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) {} }
 	public sealed class ExecuteInEditMode : Attribute {}
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName, int order) {} }
 
