@@ -297,8 +297,8 @@ namespace JaldaZa
                 m_scrollRect.velocity = Vector2.zero;
                 if (m_verticalSnap)
                 {
-                    // Needs m_layoutGroup to be assigned, or this throws.
-                    float totalPadding = m_layoutGroup.padding.top + m_layoutGroup.padding.bottom;
+                    // Without a layout group there is no padding.
+                    float totalPadding = m_layoutGroup != null ? m_layoutGroup.padding.top + m_layoutGroup.padding.bottom : 0f;
                     float totalElement = m_scrollRect.content.rect.height;
                     float totalViewPort = m_scrollRect.viewport.rect.height;
                     float totalRemaining = totalElement - totalViewPort;
@@ -313,7 +313,7 @@ namespace JaldaZa
                 }
                 else
                 {
-                    float totalPadding = m_layoutGroup.padding.left + m_layoutGroup.padding.right;
+                    float totalPadding = m_layoutGroup != null ? m_layoutGroup.padding.left + m_layoutGroup.padding.right : 0f;
                     float totalElement = m_scrollRect.content.rect.width;
                     float totalViewPort = m_scrollRect.viewport.rect.width;
                     float totalRemaining = totalElement - totalViewPort;
