@@ -21,7 +21,7 @@ namespace JaldaZa
         public static readonly string k_triggerStare = "Stare";
         public static readonly string k_triggerLowConfidence = "LowConfidence";
         public static readonly string k_triggerWalk = "Walk";
-        public static readonly string k_triggerCelebrate = "Walk";
+        public static readonly string k_triggerCelebrate = "Celebrate";
         public static readonly string k_triggerPose = "Pose";
         public static readonly string k_triggerPoseImmediate = "PoseEnd";
         public static readonly string k_triggerSnap = "Snap";
