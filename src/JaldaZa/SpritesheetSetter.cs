@@ -134,6 +134,7 @@ namespace JaldaZa
             // Renderers are keyed by GameObject name; two children with the same name make Add
             // throw.
             SpriteRenderer[] renderers = gameObject.GetComponentsInChildren<SpriteRenderer>();
+            m_renderers.Clear();
             foreach (SpriteRenderer renderer in renderers)
             {
                 m_renderers.Add(renderer.name, renderer);
