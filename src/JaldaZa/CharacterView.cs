@@ -103,6 +103,11 @@ namespace JaldaZa
 					behaviour.OnExitSubState -= OnExitSubState;
 				}
 			}
+
+			if (m_touchComponent != null)
+			{
+				m_touchComponent.OnTouchedUp -= OnTapped;
+			}
 		}
 		//-----------------------------------------------
 		// Public methods
