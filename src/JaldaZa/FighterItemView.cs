@@ -57,6 +57,8 @@ namespace JaldaZa
 				// 0.15s back, about 1.5s in all.
 				if(m_characterModel.m_currentHP == 0 && m_progressBarBackground != null)
 				{
+					// An earlier flash is completed first, so its red is not taken as the original.
+					m_depletedSequence.Stop(true);
 					Color originalColour = m_progressBarBackground.color;
 
 					m_depletedSequence = DOTween.Sequence();
