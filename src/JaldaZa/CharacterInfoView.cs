@@ -71,12 +71,9 @@ namespace JaldaZa
             m_stats.SafeText(LocalisationExtension.LocaliseGame("StatInfoFormat"), stats.m_victories, stats.m_forfeit, stats.m_defeats);
         }
 
-        /// <summary>
-        /// Does not clear m_characterModel. After a model-based Initialise, the HP displays keep
-        /// showing the old model.
-        /// </summary>
         public virtual void Initialise(CharacterData characterData)
         {
+            m_characterModel = null;
             m_characterData = characterData;
 
             m_characterID = characterData.m_id;

@@ -183,6 +183,12 @@ namespace JaldaZa.Tests
 			Assert.Equal(200, Bank.GetBalance("credits"));
 			Assert.True(Active(view, "m_spinHolder"));
 			Assert.False(Active(view, "m_fightButton"));
+
+			// Reused with data alone, the view shows that character's base HP, not the last model's.
+			info.Initialise(GlobalDirector.Service<MetadataService>().GetLoader<CharacterData>().GetItem("Model01"));
+			Assert.Equal("Bea", Text(info, "m_name"));
+			Assert.StartsWith("400 <sprite", Text(info, "m_hp"));
+			Assert.StartsWith("400 <sprite", Text(info, "m_maxHP"));
 		}
 
 		[Fact]
