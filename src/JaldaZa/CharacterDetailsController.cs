@@ -239,7 +239,7 @@ namespace JaldaZa
 					// teaser and its cost.
 					if (m_gameProgressService.UnlockedLeagues.Count == 0)
 					{
-						m_slotLeagueID = m_slotsService.GetSlotLeague(m_currentIndex);
+						m_slotLeagueID = m_slotsService.GetSlotLeague(m_slotsOrder[m_currentIndex]);
 						m_recruitData = m_characterFactory.GetRecruitData(m_slotLeagueID);
 
 						RecruitCharacter();
