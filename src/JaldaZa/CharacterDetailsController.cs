@@ -317,7 +317,7 @@ namespace JaldaZa
 						m_delayLeagueProgress = false;
 						m_fsm.ExecuteAction(k_actionProgress);
 					}
-					else if (m_gameProgressService.AreNewSuits(m_currentIndex, m_leagueData.m_id))
+					else if (m_gameProgressService.AreNewSuits(m_characterModel.m_index, m_leagueData.m_id))
 					{
 						m_tutorialService.ShowNewSuit((bool shown) =>
 						{
