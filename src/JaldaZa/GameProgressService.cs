@@ -699,8 +699,7 @@ namespace JaldaZa
         }
 
         /// <summary>
-        /// Clears everything except m_revealedBodies, m_revealedHairs, m_unlockedBodies and
-        /// m_logDate, which survive a reset.
+        /// Clears everything except m_logDate, which survives a reset.
         /// </summary>
         protected override void ClearInternal()
         {
@@ -708,7 +707,10 @@ namespace JaldaZa
             m_defeated.Clear();
             m_unlockedLeagues.Clear();
             m_unlockedTrainings.Clear();
+            m_unlockedBodies.Clear();
+            m_revealedBodies.Clear();
             m_unlockedHairs.Clear();
+            m_revealedHairs.Clear();
             m_unlockedSuits.Clear();
             m_revealedSuits.Clear();
             m_newBodies.Clear();
