@@ -107,8 +107,8 @@ namespace JaldaZa
         }
 
         /// <summary>
-        /// Every win counts toward stats and the "Win" achievement. Only the first defeat of a
-        /// progression opponent grants max HP, reveals its outfit parts and saves; random opponents
+        /// Every win counts toward stats and the "Win" achievement and saves. Only the first defeat
+        /// of a progression opponent grants max HP and reveals its outfit parts; random opponents
         /// only log a metric.
         /// </summary>
         public void SetDefeated(CharacterModel player, CharacterModel opponent)
@@ -153,11 +153,9 @@ namespace JaldaZa
                 {
                     m_metricsService.LogEvent(MetricsIdentifiers.k_bossDefeated, new string[] { opponent.m_league });
                 }
-
-                // Stats and achievement changes on a repeat win or a random opponent do not
-                // request a save here.
-                RequestSave();
             }
+
+            RequestSave();
         }
 
         public void PromoteCharacter(CharacterModel player, string leagueID)
