@@ -184,9 +184,8 @@ namespace JaldaZa
 		public void SetPlayerPosition(float percent)
 		{
 			m_playerIndicator.anchorMin = new Vector2(percent, m_playerIndicator.anchorMin.y);
-			// Left and right anchors move together, keeping the indicator's anchor width at one
-			// while its left edge sits at percent.
-			m_playerIndicator.anchorMax = new Vector2(1f + percent, m_playerIndicator.anchorMax.y);
+			// Left and right anchors move together, so the indicator marks the one point at percent.
+			m_playerIndicator.anchorMax = new Vector2(percent, m_playerIndicator.anchorMax.y);
 		}
 		
 	} // class TrainSelfieView

@@ -240,6 +240,8 @@ namespace JaldaZa.Tests
 			Action<Func<float, bool>> snap = when =>
 			{
 				game.StepUntil(() => when(marker()));
+				// The indicator marks the one point that is scored.
+				Assert.Equal(marker(), Child(view, "playerIndicator").GetComponent<RectTransform>().anchorMax.x);
 				view.OnSelfiePressed();
 				game.StepUntil(() => State(controller, typeof(TrainSelfieController)) != "Snapping");
 			};
