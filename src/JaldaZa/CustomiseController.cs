@@ -185,7 +185,7 @@ namespace JaldaZa {
 
             m_view.ShowNewBodies(m_gameProgressService.AreNew("Body", m_characterModel.m_index));
             m_view.ShowNewHairs(m_gameProgressService.AreNew("Hair", m_characterModel.m_index));
-            m_view.ShowNewSuits(m_gameProgressService.AreNewSuits(m_characterModel.m_index, m_leagueData.m_id));
+            m_view.ShowNewSuits(m_gameProgressService.AreNewSuits(m_characterModel.m_index, m_leagueData?.m_id));
 
             m_view.ChangeItem.HidePrevious();
             m_view.ChangeItem.HideNext();

@@ -207,6 +207,26 @@ namespace JaldaZa.Tests
 		}
 	
 		[Fact]
+		public void AFighterInASuitNoLeagueAcceptsOpensIdleAndBrowsesEverySuit()
+		{
+			using var game = new GameHarness();
+			// A save without a suit loads suit 0, which no league accepts.
+			var fighter = ToyboxTests.AddFighter("Model00", 0);
+			fighter.Outfit.m_suitIndex = 0;
+			CustomiseLocalDirector.s_characterID = fighter.m_id;
+			GlobalDirector.Service<SceneService>().SwitchToScene(SceneIdentifiers.k_customise);
+			game.StepFrames(2);
+			var view = Find<CustomiseView>();
+			Play(view, "Next", "Intro");
+			Play(view, "Idle", "Idle");
+
+			view.OnSuitPressed();
+			Play(view, "Change", "Change");
+			Assert.Equal(new[] { false, true }, new[] { Shown(view, "leagueItemView"), Shown(view.ChangeItem, "nextButton") });
+			Assert.DoesNotContain(game.m_errors, e => !e.StartsWith("No sprite renderers"));
+		}
+
+		[Fact]
 		public void VariantsShareTheirBasesUnlockAndRevealComesFromADefeatedOpponent()
 		{
 			using var game = new GameHarness();
