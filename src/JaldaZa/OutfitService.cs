@@ -188,7 +188,7 @@ namespace JaldaZa
 
         public string GetDisplayUnlockAction(string type, int index)
         {
-            UnlockData unlockData = GetUnlockData(type, index);
+            UnlockData unlockData = GetUnlockData(type, GetBaseIndex(type, index));
             return GetDisplayText(unlockData, "UnlockFree", "UnlockAd", "UnlockCurrency");
         }
 

@@ -236,6 +236,7 @@ namespace JaldaZa.Tests
 
 			// Hair2 has no Unlock: free. Hair3 is the free Hair1's colour.
 			Assert.Equal(new[] { true, true, false }, new[] { outfits.IsUnlocked("Hair", 2), outfits.IsUnlocked("Hair", 3), outfits.IsRevealed("Suit", 4) });
+			Assert.Equal(outfits.GetDisplayUnlockAction("Hair", 1), outfits.GetDisplayUnlockAction("Hair", 3));
 
 			progress.SetDefeated(fighter, Opponent("Model04"));
 			Assert.True(outfits.IsRevealed("Suit", 4) && !outfits.IsUnlocked("Suit", 4));
