@@ -19,9 +19,10 @@ namespace JaldaZa
 
         public void SetListData(List<OutfitData> listData)
         {
-            // Resets the selection because the old index may be past the end of the new list;
-            // m_currentVariant is left as it is.
+            // Resets the selection and its variant because the old ones may be past the end of the
+            // new lists.
             m_currentIndex = 0;
+            m_currentVariant = 0;
             m_data = listData;
         }
 

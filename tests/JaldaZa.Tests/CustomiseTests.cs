@@ -237,6 +237,12 @@ namespace JaldaZa.Tests
 			// Hair2 has no Unlock: free. Hair3 is the free Hair1's colour.
 			Assert.Equal(new[] { true, true, false }, new[] { outfits.IsUnlocked("Hair", 2), outfits.IsUnlocked("Hair", 3), outfits.IsRevealed("Suit", 4) });
 			Assert.Equal(outfits.GetDisplayUnlockAction("Hair", 1), outfits.GetDisplayUnlockAction("Hair", 3));
+			// A new list drops the variant chosen in the last: Body1 has none.
+			var list = new OutfitListContainer();
+			list.SetListData(outfits.GetRevealedOutfits("Hair"));
+			list.m_currentVariant = 1;
+			list.SetListData(outfits.GetRevealedOutfits("Body"));
+			Assert.Equal(1, list.GetCurrentOutfitIndex());
 
 			progress.SetDefeated(fighter, Opponent("Model04"));
 			Assert.True(outfits.IsRevealed("Suit", 4) && !outfits.IsUnlocked("Suit", 4));
