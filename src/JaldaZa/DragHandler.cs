@@ -31,13 +31,12 @@ namespace JaldaZa
 
       void Start()
       {
-         // m_origin is captured only when the camera falls back to Camera.main; with a serialised
-         // camera it stays zero.
+         // With no serialised camera it falls back to Camera.main.
          if(m_camera == null)
          {
             m_camera = Camera.main;
-            m_origin = transform.localPosition;
          }
+         m_origin = transform.localPosition;
         
          // Sizes the collider to the full orthographic view so drags begin anywhere on screen, and
          // centres it on the world origin.
