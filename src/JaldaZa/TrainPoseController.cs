@@ -224,7 +224,7 @@ namespace JaldaZa
 		private void UpdateTimers(float delta)
 		{
 			m_changeTimer -= delta;
-			m_totalTime += delta;
+			m_totalTime = Mathf.Min(m_totalTime + delta, m_difficulty.TrainingTime);
 			UpdateTimerDisplay();
 		}
 
