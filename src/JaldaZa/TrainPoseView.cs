@@ -210,8 +210,9 @@ namespace JaldaZa
 		
 		public void TriggerFlash()
 		{
-			// Alpha is forced to one before fading, so a flash restarted mid-fade begins from full
-			// again.
+			// The old fade is stopped and alpha forced to one before fading, so a flash restarted
+			// mid-fade begins from full again.
+			m_flashTween.Stop();
 			m_flashGroup.alpha = 1f;
 			
 			m_flashTween = m_flashGroup.DOFade(0f, 1f);
