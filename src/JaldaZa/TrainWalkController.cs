@@ -136,9 +136,9 @@ namespace JaldaZa
 
 			if (m_totalTime >= m_difficulty.TrainingTime)
 			{
-				// TrainingTime minus total time is zero or negative here, so this adds the
-				// overshoot of the last frame to the safe time before total time is clamped.
-				m_playerSafeTime -= (m_difficulty.TrainingTime - m_totalTime);
+				// TrainingTime minus total time is zero or negative here, so this takes the
+				// overshoot of the last frame off the safe time before total time is clamped.
+				m_playerSafeTime += (m_difficulty.TrainingTime - m_totalTime);
 				m_totalTime = m_difficulty.TrainingTime;
 
 				FinishTraining();
