@@ -498,6 +498,7 @@ namespace JaldaZa {
 
             m_view.ChangeItem.OnPreviousRequested -= OnPreviousRequested;
             m_view.ChangeItem.OnNextRequested     -= OnNextRequested;
+            m_view.OnVariantRequested -= OnVariantRequested;
             m_view.OnConfirmRequested -= OnConfirmStudio;
             m_view.OnRevertRequested  -= OnBackButtonRequest;
         }
