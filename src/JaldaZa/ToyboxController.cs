@@ -514,6 +514,7 @@ namespace JaldaZa
 			tex.ReadPixels(snapRect, 0, 0);
 			tex.Apply();
 			byte[] screenshot = tex.EncodeToPNG();
+			Object.Destroy(tex);
 			
 			callback.SafeInvoke(screenshot);
 		}
