@@ -177,9 +177,8 @@ namespace JaldaZa
 			m_view.PlayerHolder.position = k_introPosition;
 
 			m_zoomSequence = DOTween.Sequence();
-			// The end position is scaled by the character scale here, but the zoom states divide
-			// by Max(scale, 1) instead.
-			m_zoomSequence.Insert(0, m_view.PlayerHolder.DOMove(k_zoomedOutPosition * m_scale, k_introDuration));
+			// Ends at the far-view position the zoom-out also uses.
+			m_zoomSequence.Insert(0, m_view.PlayerHolder.DOMove(k_zoomedOutPosition / Mathf.Max(m_scale, 1), k_introDuration));
 			m_zoomSequence.Play();
 
 			m_displayCharacter.CharacterView.Trigger(AnimationIdentifiers.k_triggerWalk);
