@@ -78,6 +78,7 @@ namespace FrameworkOverlay
 						m_energyService.AddAmountChangedListener(m_energyID, OnAmountChanged);
 
 						m_amount = m_energyService.GetCurrentAmount(m_energyID);
+						UpdateAmount();
 					});
 			}
 

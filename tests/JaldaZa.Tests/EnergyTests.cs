@@ -67,5 +67,26 @@ namespace JaldaZa.Tests
 			CloseFor(game, 100 * 450);
 			Assert.Equal(5, Tokens);
 		}
+
+		[Fact]
+		public void EnergyComponentShowsTheAmountHeldOnceTheServiceConnects()
+		{
+			// The saved container holds three uncollected units.
+			using var game = new GameHarness();
+			var serverData = GlobalDirector.Service<ServerDataService>();
+			serverData.RetrievePlayerUserData("Energies", energies =>
+			{
+				energies["trainingToken"].AsDictionary()["Current"] = 3;
+				serverData.UpdateUserData("Energies", energies);
+			});
+
+			// Shown before the service has connected, so the base first shows amount zero.
+			game.Restart(false);
+			var amount = new GameObject().AddComponent<TextMeshProUGUI>();
+			UnityEngine.Object.DontDestroyOnLoad(amount.gameObject);
+			UnityEngine.Object.DontDestroyOnLoad(CreateEnergyComponent(amount, null).gameObject);
+			game.RunToMainMenu();
+			Assert.Equal("3", amount.text);
+		}
 	}
 }

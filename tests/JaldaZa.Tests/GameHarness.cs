@@ -15,7 +15,8 @@ namespace JaldaZa.Tests
 	/// Boots the game as the start program does, in a fresh data folder, and runs it to the main menu.
 	/// One per test: <c>using var game = new GameHarness();</c> (or <c>new GameHarness(false)</c> to
 	/// stop right after the boot, then RunToMainMenu()). Restart() starts the app again on the same
-	/// data. Errors and exceptions the engine logs are kept in m_errors; reaching the menu throws if any.
+	/// data (Restart(false) stops right after the boot). Errors and exceptions the engine logs are kept
+	/// in m_errors; reaching the menu throws if any.
 	/// </summary>
 	public sealed class GameHarness : IDisposable
 	{
@@ -41,9 +42,9 @@ namespace JaldaZa.Tests
 		/// A second start of the app: the engine and the stand-ins' records are cleared; the data, the
 		/// server's news and the billing answer are kept.
 		/// </summary>
-		public void Restart()
+		public void Restart(bool runToMainMenu = true)
 		{
-			Start(true);
+			Start(runToMainMenu);
 		}
 
 		/// <summary>
