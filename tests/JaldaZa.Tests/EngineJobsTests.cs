@@ -51,6 +51,9 @@ namespace JaldaZa.Tests
 			Assert.InRange(first, 1.01f, 4f);
 			for (int i = 0; i < 200; i++) EngineLoop.Step(0.02f);
 			Assert.Equal(4f, controller.depthOfField.focusDistance, 2);
+			puller.offset = 1.5f;
+			for (int i = 0; i < 200; i++) EngineLoop.Step(0.02f);
+			Assert.Equal(5.5f, controller.depthOfField.focusDistance, 2);
 
 			puller.speed = 0f;
 			Assert.Equal(0.01f, puller.speed);

@@ -82,8 +82,8 @@ namespace UnityEngine.PostProcessing.Utilities
 
             float focusDistance = this._controller.depthOfField.focusDistance; // Our stable, current depth
 
-            // Calculate the distance from A to B along its forward direction
-            float depthDifference = Vector3.Dot(this._target.position - transform.position, transform.forward);
+            // Calculate the distance from A to B along its forward direction, plus the offset
+            float depthDifference = Vector3.Dot(this._target.position - transform.position, transform.forward) + this._offset;
 
             float dt = Time.deltaTime;
             // Damped spring step. Velocity gains error × speed² × dt, then is divided by (1 +
