@@ -29,7 +29,7 @@ namespace CoreFramework
 		{
 			// m_source and m_initialised are only set once parsing ends, so sample reads return 0
 			// until the callback has run.
-			return GlobalDirector.ExecuteCoroutine(ParseAudioInternal(audioSource, () =>
+			return m_coroutine = GlobalDirector.ExecuteCoroutine(ParseAudioInternal(audioSource, () =>
 				{
 					m_source 		= audioSource;
 					m_initialised 	= true;
