@@ -148,9 +148,10 @@ namespace FrameworkOverlay
 
 			if(!IsFull())
 			{
-				// The next drop plus the remaining whole intervals. E.g. 2 of 5 held with 450s
-				// intervals gives next drop + 2 * 450... plus one more, that is next drop + 900s.
-				remainingTime = GetTimeUntilNextDrop() + TimeSpan.FromSeconds(m_dropSeconds * (m_maxCapacity - m_currentAmount -1));
+				// The next drop plus one interval for each further drop needed. E.g. 2 of 5 held with
+				// 450s intervals needs three drops of 1, that is next drop + 900s, or two drops of 2,
+				// that is next drop + 450s.
+				remainingTime = GetTimeUntilNextDrop() + TimeSpan.FromSeconds(m_dropSeconds * ((m_maxCapacity - m_currentAmount + m_dropAmount - 1) / m_dropAmount - 1));
 			}
 
 			return remainingTime;
