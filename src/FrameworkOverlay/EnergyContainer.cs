@@ -167,7 +167,7 @@ namespace FrameworkOverlay
 					{k_keyCurrentAmount, m_currentAmount},
 					{k_keyDropAmount, m_dropAmount},
 					{k_keyDropSeconds, m_dropSeconds},
-					{k_keyLastDropped, m_lastDropped.ToString()},
+					{k_keyLastDropped, m_lastDropped.ToString("o")},
 					{k_keyAutoCollect, m_autoCollect}
 				});
 		}
