@@ -215,8 +215,12 @@ namespace FrameworkOverlay
 
 		public void Clear()
 		{
-			// Containers are dropped without unsubscribing or disposing them, and the next save
-			// writes an empty set. OnCleared lets the owner register defaults again.
+			// Containers are unsubscribed and disposed, and the next save writes an empty set.
+			// OnCleared lets the owner register defaults again.
+			foreach(var energyID in new List<string>(m_energies.Keys))
+			{
+				UnregisterEnergy(energyID);
+			}
 			m_energies.Clear();
 
 			m_requestSave = true;
