@@ -198,10 +198,10 @@ namespace FrameworkOverlay
 
 				if(energy.m_autoCollect)
 				{
-					// Auto-collect deposits only up to the capacity left in the bank. E.g.
-					// capacity 5, balance 3 and 4 accrued gives a deposit of 2; the rest is
-					// dropped by SetCollected.
-					amount = Mathf.Min(energy.m_maxCapacity - m_bankService.GetBalance(energy.m_currencyID), amount);
+					// Auto-collect deposits only up to the capacity left in the bank, and nothing
+					// when the balance is already over it. E.g. capacity 5, balance 3 and 4 accrued
+					// gives a deposit of 2; the rest is dropped by SetCollected.
+					amount = Mathf.Max(0, Mathf.Min(energy.m_maxCapacity - m_bankService.GetBalance(energy.m_currencyID), amount));
 				}
 
 				m_bankService.Deposit(energy.m_currencyID, amount);

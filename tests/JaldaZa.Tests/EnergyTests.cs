@@ -66,6 +66,12 @@ namespace JaldaZa.Tests
 
 			CloseFor(game, 100 * 450);
 			Assert.Equal(5, Tokens);
+
+			// Tokens over the cap, as a reward gives, are kept however long the game was closed.
+			GlobalDirector.Service<BankService>().Deposit("trainingToken", 2);
+			game.StepFrames(1);
+			CloseFor(game, 100 * 450);
+			Assert.Equal(7, Tokens);
 		}
 
 		[Fact]
