@@ -590,9 +590,8 @@ namespace JaldaZa
 
             if (m_logDate != DateTime.MinValue)
             {
-                // Stored with the current culture's DateTime.ToString format, so reading it back
-                // depends on AsDateTime accepting that format.
-                jsonData.Add(k_keyLogDate, m_logDate.ToString());
+                // Stored in the round-trip form, which AsDateTime reads the same in every culture.
+                jsonData.Add(k_keyLogDate, m_logDate.ToString("o"));
             }
 
             return jsonData;

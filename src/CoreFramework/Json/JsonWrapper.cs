@@ -83,8 +83,8 @@ namespace CoreFramework.Json
         }
 
         /// <summary>
-        /// Reads the current culture's DateTime.ToString() form, which is how the game stores
-        /// dates.
+        /// Reads the round-trip ("o") form the game stores dates in, and the current culture's
+        /// DateTime.ToString() form of older saves.
         /// </summary>
         public static DateTime AsDateTime(this object data)
         {
