@@ -771,13 +771,11 @@ namespace JaldaZa
 		{
 			HideAlertButtons();
 
-			int leagueFights = m_leagueService.GetLeagueFightsAmount(m_leagueData);
-			// Names are swapped here: leagueFights holds the total and leagueTotal the progress,
-			// so the test is progress at or above total.
-			int leagueTotal = m_leagueService.GetLeagueFightsProgress(m_leagueData);
+			int leagueTotal = m_leagueService.GetLeagueFightsAmount(m_leagueData);
+			int leagueFights = m_leagueService.GetLeagueFightsProgress(m_leagueData);
 
 			// Promotion outranks Fight, which outranks Spin; only one alert button shows.
-			if (leagueTotal >= leagueFights && m_leagueService.GetNextLeague(m_leagueData) != null)
+			if (leagueFights >= leagueTotal && m_leagueService.GetNextLeague(m_leagueData) != null)
 			{
 				m_view.ShowPromotion(true);
 			}
