@@ -23,9 +23,7 @@ namespace JaldaZa
         {
             return GetAllItems().FindAll(data =>
             {
-                bool purchasable = true;
-
-                return data.m_purchasable == purchasable;
+                return data.m_purchasable;
             });
         }
 
