@@ -576,16 +576,16 @@ namespace JaldaZa
 
             if (m_newSuits.Count > 0)
             {
-                var temp = new JsonDictionary();
+                var newSuitsData = new JsonDictionary();
 
                 foreach (var pair in m_newSuits)
                 {
                     // JSON object keys must be strings, so the slot index is stored as text and
                     // parsed back with int.Parse on load.
-                    temp.Add(pair.Key.ToString(), pair.Value.Serialize());
+                    newSuitsData.Add(pair.Key.ToString(), pair.Value.Serialize());
                 }
 
-                jsonData.Add(k_keySuitsNew, temp);
+                jsonData.Add(k_keySuitsNew, newSuitsData);
             }
 
             if (m_logDate != DateTime.MinValue)
@@ -676,14 +676,14 @@ namespace JaldaZa
 
             if (jsonData.ContainsKey(k_keySuitsNew))
             {
-                var temp = JsonWrapper.AsDictionary(jsonData[k_keySuitsNew], true);
+                var newSuitsData = JsonWrapper.AsDictionary(jsonData[k_keySuitsNew], true);
 
-                foreach (var pair in temp)
+                foreach (var pair in newSuitsData)
                 {
-                    var test = new CompactListInt();
-                    test.Deserialize(pair.Value);
+                    var slotSuits = new CompactListInt();
+                    slotSuits.Deserialize(pair.Value);
 
-                    m_newSuits.Add(int.Parse(pair.Key), test);
+                    m_newSuits.Add(int.Parse(pair.Key), slotSuits);
                 }
             }
 
