@@ -153,24 +153,24 @@ namespace JaldaZa
         /// </summary>
         public static string GetCurrencyIcon(this string currencyID)
         {
-            string amountFormatID = string.Empty;
+            string currencyIcon = string.Empty;
             if (currencyID == "premium")
             {
-                amountFormatID = GameTextIdentifiers.k_premiumIcon.LocaliseGame();
+                currencyIcon = GameTextIdentifiers.k_premiumIcon.LocaliseGame();
             }
             else if (currencyID == "credits")
             {
-                amountFormatID = GameTextIdentifiers.k_creditIcon.LocaliseGame();
+                currencyIcon = GameTextIdentifiers.k_creditIcon.LocaliseGame();
             }
             else if (currencyID == "trainingToken")
             {
-                amountFormatID = GameTextIdentifiers.k_trainingTokenIcon.LocaliseGame();
+                currencyIcon = GameTextIdentifiers.k_trainingTokenIcon.LocaliseGame();
             }
             else if (currencyID == "trainingPoints")
             {
-                amountFormatID = GameTextIdentifiers.k_confidenceIcon.LocaliseGame();
+                currencyIcon = GameTextIdentifiers.k_confidenceIcon.LocaliseGame();
             }
-            return amountFormatID;
+            return currencyIcon;
         }
 
         public static string GetLocalisedCurrency(string currencyID, int amount)
