@@ -162,17 +162,17 @@ namespace JaldaZa
 		{
 			// Boost and pending amounts are taken out of both sides, e.g. current 12, max 15,
 			// boost 2, pending 1 and 0 gives 9 / 15 = 0.6.
-			return (float)(m_currentHP - m_boostHP - m_pendingHP - m_pendingMaxHP) / (float)(m_maxHP - m_pendingMaxHP);
+			return (float)(m_currentHP - m_boostHP - m_pendingHP - m_pendingMaxHP) / (m_maxHP - m_pendingMaxHP);
 		}
 
 		public float GetCurrentHPPercentage()
 		{
-			return (float)(m_currentHP - m_pendingHP - m_pendingMaxHP) / (float)(m_maxHP - m_pendingMaxHP);
+			return (float)(m_currentHP - m_pendingHP - m_pendingMaxHP) / (m_maxHP - m_pendingMaxHP);
 		}
 
 		public float GetPrePendingHPPercentage()
 		{
-			return (float)(m_currentHP - m_pendingHP) / (float)m_maxHP;
+			return (float)(m_currentHP - m_pendingHP) / m_maxHP;
 		}
 
 		public int GetTrainingNeeded()
