@@ -80,7 +80,7 @@ namespace JaldaZa
             }
         }
 
-        void SetVisible(string buttonID)
+        void EnableOnly(string buttonID)
         {
             foreach(PopupChoiceButton button in m_buttons)
             {
