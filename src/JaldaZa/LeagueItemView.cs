@@ -143,9 +143,9 @@ namespace JaldaZa
         /// </summary>
         private void ClearProgress()
         {
-            foreach (LeagueProgressView count in m_progressItems)
+            foreach (LeagueProgressView progressItem in m_progressItems)
             {
-                GameObject.Destroy(count.gameObject);
+                GameObject.Destroy(progressItem.gameObject);
             }
             m_progressItems.Clear();
         }
