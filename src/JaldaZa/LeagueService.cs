@@ -13,7 +13,7 @@ namespace JaldaZa
    public sealed class LeagueService : Service
    {
       const string k_backgroundFightFormat    = "Prefabs/Backgrounds/{0}Fight";
-      const string k_backgroundTrophiesFormat = "Prefabs/Backgrounds/Trophies";
+      const string k_backgroundTrophiesPath = "Prefabs/Backgrounds/Trophies";
 
       LeagueDataLoader     m_leagueDataLoader = null;
       CharacterDataLoader  m_characterLoader  = null;
@@ -56,7 +56,7 @@ namespace JaldaZa
 
       public GameObject GetLeagueBackgroundTrophies()
       {
-         return ResourceUtils.LoadAndInstantiateGameObject(k_backgroundTrophiesFormat);
+         return ResourceUtils.LoadAndInstantiateGameObject(k_backgroundTrophiesPath);
       }
 
       public string GetLastUnlockedLeagueID()
