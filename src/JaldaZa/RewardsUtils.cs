@@ -17,14 +17,14 @@ namespace JaldaZa
 
         /// <summary>
         /// Instantiates one entry under transform and fills its first TextMeshProUGUI child with
-        /// localised text for the item. The prefab needs that child, or entryModel is null.
+        /// localised text for the item. The prefab needs that child, or entryText is null.
         /// </summary>
         public static void ShowRewarded(CurrencyItem currencyItem, Transform transform)
         {
             GameObject entryGO = ResourceUtils.LoadAndInstantiateGameObject(k_rewardPrefabPath, transform);
 
-            var entryModel = entryGO.GetComponentInChildren<TextMeshProUGUI>();
-            entryModel.text = "RewardedBody".LocaliseGame(GameTextIdentifiers.GetLocalisedCurrency(currencyItem));
+            var entryText = entryGO.GetComponentInChildren<TextMeshProUGUI>();
+            entryText.text = "RewardedBody".LocaliseGame(GameTextIdentifiers.GetLocalisedCurrency(currencyItem));
         }
     }
 }
