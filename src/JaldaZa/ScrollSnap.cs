@@ -247,7 +247,7 @@ namespace JaldaZa
             float targetPosition = 0;
             // Starting from NaN means the first comparison is always unequal, because NaN never
             // equals anything. The first child is therefore always counted.
-            float uniqueEntity = float.NaN;
+            float lastChildPosition = float.NaN;
 
             List<RectTransform> children = m_scrollRect.content.ActiveChildren<RectTransform>();
             for (int i = 0; i < children.Count; i++)
@@ -259,18 +259,18 @@ namespace JaldaZa
                     childRatio = (child.rect.height + m_spacing) / totalHeight;
                     // Children sharing a position, such as cells in the same grid row, add their
                     // step only once, so the step counts rows or columns rather than children.
-                    if (uniqueEntity != child.position.y)
+                    if (lastChildPosition != child.position.y)
                     {
-                        uniqueEntity = child.position.y;
+                        lastChildPosition = child.position.y;
                         targetPosition += childRatio;
                     }
                 }
                 else
                 {
                     childRatio = (child.rect.width + m_spacing) / totalWidth;
-                    if (uniqueEntity != child.position.x)
+                    if (lastChildPosition != child.position.x)
                     {
-                        uniqueEntity = child.position.x;
+                        lastChildPosition = child.position.x;
                         targetPosition += childRatio;
                     }
                 }
