@@ -25,7 +25,7 @@ namespace JaldaZa
             var connectionService = GlobalDirector.Service<ConnectionService>();
             connectionService.CallWhenConnected(() =>
             {
-                var controller = new SpinController(this, m_view);
+                new SpinController(this, m_view);
                 // Cleared after the controller has copied the list reference.
                 s_rewards = null;
             });
