@@ -114,8 +114,7 @@ namespace JaldaZa
             // If the player has repeatedly left the fight icons untapped
             m_showReminder = m_tutorialService.IsTutorialComplete() && (m_firstEncounterService.GetNumberOfTimesEcountered(k_encounterNotTapped) >= 2);
 
-            var settings = GlobalDirector.Service<GameSettingsService>();
-            m_boostDamagePercentage = settings.m_boostFight;
+            m_boostDamagePercentage = m_settingsService.m_boostFight;
 
             CharacterController opponent = null;
 
