@@ -529,8 +529,8 @@ namespace JaldaZa
                     // attacks finish.
                     if (m_lastPlayerMove == MoveType.Scissors)
                     {
-                        var angryString = FightUtils.k_props.GetRandom();
-                        m_propObject = ResourceUtils.LoadAndInstantiateGameObject(angryString, m_fightView.PropHolder);
+                        var propPath = FightUtils.k_props.GetRandom();
+                        m_propObject = ResourceUtils.LoadAndInstantiateGameObject(propPath, m_fightView.PropHolder);
                     }
                 }
                 else
