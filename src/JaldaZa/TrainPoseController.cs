@@ -119,7 +119,7 @@ namespace JaldaZa
 		/// </summary>
 		protected override float GetPerformance()
 		{
-			return (float)m_points / (float)m_difficulty.TargetPoints;
+			return (float)m_points / m_difficulty.TargetPoints;
 		}
 
 		public override void Initialise()
