@@ -217,8 +217,7 @@ namespace JaldaZa
 				ChangeButtonHighlight();
 			}
 
-			int newScore = m_points;
-			m_poseView.SetScore(string.Format("{0}", newScore));
+			m_poseView.SetScore(string.Format("{0}", m_points));
 		}
 
 		private void UpdateTimers(float delta)
