@@ -32,14 +32,12 @@ namespace JaldaZa
 
 		public bool IsTrainingUnlocked(TrainingData trainingData)
 		{
-			bool unlocked = m_gameProgressService.IsTrainingUnlocked(trainingData.m_id);
-			return unlocked;
+			return m_gameProgressService.IsTrainingUnlocked(trainingData.m_id);
 		}
 
 		public bool IsTrainingAvailable(TrainingData trainingData)
 		{
-			bool available = m_gameProgressService.IsLeagueUnlocked(trainingData.m_league);
-			return available;
+			return m_gameProgressService.IsLeagueUnlocked(trainingData.m_league);
 		}
 
 		public void UnlockTraining(string trainingID)
@@ -72,8 +70,7 @@ namespace JaldaZa
 
 		public int GetMaxTrainingPoints(LeagueData leagueData, string trainingID, string difficulty)
 		{
-			int points = GetTrainingPoints(leagueData, trainingID, difficulty, k_maxPerformance);
-			return points;
+			return GetTrainingPoints(leagueData, trainingID, difficulty, k_maxPerformance);
 		}
 
 		public int GetTrainingPoints(string leagueID, string trainingID, string difficulty, float performance)
@@ -96,8 +93,7 @@ namespace JaldaZa
 
 		public int GetMaxCredits(string trainingID, string difficulty)
 		{
-			int points = GetCredits(trainingID, difficulty, k_maxPerformance);
-			return points;
+			return GetCredits(trainingID, difficulty, k_maxPerformance);
 		}
 
 		/// <summary>
