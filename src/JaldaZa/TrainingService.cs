@@ -137,13 +137,13 @@ namespace JaldaZa
 		public int TrainCharacter(CharacterModel characterModel, string trainingID, string difficulty, float performance)
 		{
 			int points = GetTrainingPoints(characterModel.m_league, trainingID, difficulty, performance);
-			int newHp = characterModel.TrainHP(trainingID, points);
+			int gainedHP = characterModel.TrainHP(trainingID, points);
 
 			characterModel.Stats.AddTraining();
 			m_gameProgressService.Stats.AddTraining();
 			m_gameProgressService.RequestSave();
 
-			return newHp;
+			return gainedHP;
 		}
 
 		/// <summary>
