@@ -233,8 +233,7 @@ namespace JaldaZa
 
         private UnlockData GetUnlockData(string type, int index)
         {
-            var outfit = m_outfitLoader.GetItem(type, index);
-            return outfit.m_unlockData;
+            return m_outfitLoader.GetItem(type, index).m_unlockData;
         }
 
         private void OnUnlockRequested(string type, int index, Action<bool> callback)
