@@ -47,9 +47,7 @@ namespace JaldaZa
             TrainingItemView view = prefab.GetComponent<TrainingItemView>();
             view.Initialise(trainingData);
 
-            TrainingItemController controller = new TrainingItemController((LocalDirector)m_ownerDirector, view, trainingData);
-
-            return controller;
+            return new TrainingItemController((LocalDirector)m_ownerDirector, view, trainingData);
         }
 
         public TrainingController CreateTrainingController(GameObject viewObject, Transform backgroundHolder, Transform characterHolder, string trainingID)
