@@ -230,9 +230,9 @@ namespace JaldaZa
 
             // Training points are both shown as a reward and stored as pending on the character,
             // so the rewards screen can animate them.
-            int trainingCredits = m_trainingService.TrainCharacter(m_characterModel, m_trainingData.m_id, TrainingLocalDirector.s_difficulty, performance);
-            rewards.m_currencies.Add("trainingPoints", trainingCredits);
-            m_characterModel.m_pendingHP = trainingCredits;
+            int trainingPoints = m_trainingService.TrainCharacter(m_characterModel, m_trainingData.m_id, TrainingLocalDirector.s_difficulty, performance);
+            rewards.m_currencies.Add("trainingPoints", trainingPoints);
+            m_characterModel.m_pendingHP = trainingPoints;
 
             int credits = m_trainingService.GetCredits(m_trainingData.m_id, TrainingLocalDirector.s_difficulty, performance);
             // The credits are deposited now and also marked pending, presumably so the rewards
