@@ -390,13 +390,13 @@ namespace JaldaZa {
             m_view.OnConfirmRequested += OnPurchase;
             m_view.OnRevertRequested += OnBackButtonRequest;
 
-            List<OutfitData> allSuits = new List<OutfitData>();
+            List<OutfitData> purchaseSuits = new List<OutfitData>();
             // The purchase list holds just the forced suit, so next and previous stay hidden.
-            allSuits.Add(m_outfitService.GetOutfitData("Suit", m_forcedData.m_suitIndex));
+            purchaseSuits.Add(m_outfitService.GetOutfitData("Suit", m_forcedData.m_suitIndex));
 
             m_outfits = new OutfitListContainer();
             m_outfits.m_type = "Suit";
-            m_outfits.SetListData(allSuits);
+            m_outfits.SetListData(purchaseSuits);
             m_outfits.m_currentIndex = 0;
 
             // The mannequin shows the suit only after the reveal effect; the callback also clears
