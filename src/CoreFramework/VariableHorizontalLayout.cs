@@ -29,10 +29,10 @@ namespace CoreFramework
                 float aspectRatio = m_defaultChildAspectRatio;
                 // An AspectRatioFitter on the child overrides the default ratio. For example, a
                 // height of 100 with a ratio of 1.5 gives a width of 150.
-                AspectRatioFitter aspectRation = rect.GetComponent<AspectRatioFitter>();
-                if (aspectRation != null)
+                AspectRatioFitter aspectRatioFitter = rect.GetComponent<AspectRatioFitter>();
+                if (aspectRatioFitter != null)
                 {
-                    aspectRatio = aspectRation.aspectRatio;
+                    aspectRatio = aspectRatioFitter.aspectRatio;
                 }
                 size.x = size.y * aspectRatio;
                 rect.sizeDelta = size;

@@ -27,10 +27,10 @@ namespace CoreFramework
             foreach (var rect in children)
             {
                 float aspectRatio = m_defaultChildAspectRatio;
-                AspectRatioFitter aspectRation = rect.GetComponent<AspectRatioFitter>();
-                if (aspectRation != null)
+                AspectRatioFitter aspectRatioFitter = rect.GetComponent<AspectRatioFitter>();
+                if (aspectRatioFitter != null)
                 {
-                    aspectRatio = aspectRation.aspectRatio;
+                    aspectRatio = aspectRatioFitter.aspectRatio;
                 }
                 // For example, a width of 300 with a ratio of 1.5 gives a height of 200. A ratio
                 // of zero gives an infinite height.
