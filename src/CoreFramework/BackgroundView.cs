@@ -23,8 +23,7 @@ namespace CoreFramework
         {
             if (m_sprite != null)
             {
-                var modifier = new Vector2(m_sizeModifier.x, m_sizeModifier.y);
-                var screenCoverageSize = BackgroundUtils.GetScreenCoverSize(modifier);
+                var screenCoverageSize = BackgroundUtils.GetScreenCoverSize(m_sizeModifier);
                 // The target height is half the modified screen height, so 10 units becomes 5.
                 screenCoverageSize.y *= 0.5f;
                 BackgroundUtils.CreateRenderers(m_sprite, m_spriteType, screenCoverageSize, m_sortingOrder, this.gameObject.transform);

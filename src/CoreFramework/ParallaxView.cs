@@ -33,8 +33,7 @@ namespace CoreFramework
         {
             if (m_sprite != null)
             {
-                var modifier = new Vector2(m_sizeModifier.x, m_sizeModifier.y);
-                var screenCoverageSize = BackgroundUtils.GetScreenCoverSize(modifier);
+                var screenCoverageSize = BackgroundUtils.GetScreenCoverSize(m_sizeModifier);
                 // Same half-height target as BackgroundView.
                 screenCoverageSize.y *= 0.5f;
                 var spriteRenderers = BackgroundUtils.CreateRenderers(m_sprite, BackgroundType.Tiled, screenCoverageSize, m_sortingOrder, this.gameObject.transform);
