@@ -76,9 +76,9 @@ namespace CoreFramework
             this.m_speed = speed;
         }
 
-        private void MoveTransforms(float speed)
+        private void MoveTransforms(float distance)
         {
-            Vector3 increment = Vector3.right * speed;
+            Vector3 increment = Vector3.right * distance;
 
             foreach (var spriteTransform in this.m_spriteTransforms)
             {
