@@ -37,7 +37,7 @@ namespace FrameworkOverlay
 		};
 			
 		[SerializeField] private string m_energyID = string.Empty;
-		[SerializeField] private string m_fullCategory 	= "Framework";
+		[SerializeField] private string m_fullCategory 	= LocalisationService.k_categoryFramework;
 		[SerializeField] private string m_fullKey    	= "EnergyFull";
 		[SerializeField] private TextMeshProUGUI m_timeLeftText = null;
 
