@@ -141,7 +141,6 @@ namespace UnityEngine
 		public static byte[] EncodeToPNG(this Texture2D tex)
 		{
 			bool alpha = tex.format != TextureFormat.RGB24;
-			int bpp = alpha ? 4 : 3;
 			var raw = new MemoryStream();
 			for (int y = tex.height - 1; y >= 0; y--)
 			{
@@ -160,7 +159,7 @@ namespace UnityEngine
 			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
 			var ihdr = new byte[13];
 			BigEndian(ihdr, 0, (uint)tex.width); BigEndian(ihdr, 4, (uint)tex.height);
-			ihdr[8] = 8; ihdr[9] = (byte)(bpp == 4 ? 6 : 2);
+			ihdr[8] = 8; ihdr[9] = (byte)(alpha ? 6 : 2);
 			Chunk(png, "IHDR", ihdr);
 			Chunk(png, "IDAT", z.ToArray());
 			Chunk(png, "IEND", new byte[0]);
