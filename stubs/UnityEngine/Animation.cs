@@ -1,7 +1,6 @@
 // Stands in for Unity's Animator, AnimatorStateInfo, StateMachineBehaviour, RuntimeAnimatorController and
 // AnimationClip. No controller asset: no transitions; parameters are recorded, Play enters a state at once and
 // its blank clip reaches normalizedTime 1 on the next frame.
-using System;
 using System.Collections.Generic;
 using System.Text;
 

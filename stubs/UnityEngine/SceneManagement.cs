@@ -1,6 +1,5 @@
 // Stands in for Unity's UnityEngine.SceneManagement (Scene, SceneManager, LoadSceneMode). Loads and unloads
 // run at the start of the next EngineLoop.Step, from the scenes registered with EngineLoop.RegisterScene.
-using System.Collections.Generic;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
